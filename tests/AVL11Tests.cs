@@ -32,6 +32,16 @@ namespace BELROVEL.Protocols.Tests
         }
 
         [Fact]
+        public void SignBitMakesTheTemperatureNegative()
+        {
+            // No GPS or LAC/CI, the status section, then five empty sections.
+            var report = new Generic().Analysis(Packet.Build("0000 0000" + "0010 01 80 F00F 1F 01 0190 04B0 0064 00C8 41F4" +
+                "0000 0000 0000 0000 0000"));
+
+            Assert.Equal(-5m, report.Temperature);
+        }
+
+        [Fact]
         public void ImpossibleGpsTimeFallsBackToTheClock()
         {
             // Flags 0x04: no fix, north, east.

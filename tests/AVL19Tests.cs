@@ -27,6 +27,16 @@ namespace BELROVEL.Protocols.Tests
         }
 
         [Fact]
+        public void SignBitMakesTheTemperatureNegative()
+        {
+            // No GPS or LBS, the alarm section, then ten empty sections.
+            var report = new Generic().Analysis(Packet.Build("0000 0000" + "0010 01 80 F00F 1F 01 04B0 0190 0064 00C8 492C" +
+                "0000 0000 0000 0000 0000 0000 0000 0000 0000 0000"));
+
+            Assert.Equal(-23.48m, report.Temperature);
+        }
+
+        [Fact]
         public void ImpossibleClockLeavesRtcAtItsDefault()
         {
             var report = new Generic().Analysis(Packet.Build("0000 0000 0000 0000 0000 0000 0000 0000 0000 0000 0000 0000 0000",

@@ -21,7 +21,7 @@ namespace BELROVEL.Protocols.Tests
             Assert.Equal(new[] { new[] { "ABC", "234", "046001000000" }, new[] { "DEF", "678", "046002000000" } }, report.LACCI);
             Assert.Equal("LTE", report.NetworkType);
             Assert.Equal(("01", "10000000", 31, "00000001", 4.00m), (report.Alram, report.TerminalInfo, report.GSMCSQ, report.GSMStatus, report.VBV));
-            Assert.Equal((-26.1m, 5.5m, 1m), (report.Temperature, report.Humidity, report.Light));
+            Assert.Equal((-26.1m, 5.5m, 0m), (report.Temperature, report.Humidity, report.Light));
             Assert.Equal(Packet.Serial, report.Serial);
         }
 
@@ -37,7 +37,7 @@ namespace BELROVEL.Protocols.Tests
             Assert.Equal((-30m, "S", 60m, "E"), (report.Lat, report.NS, report.Lng, report.WE));
             Assert.Equal(new[] { new[] { "ABC", "234", "04600100" } }, report.LACCI);
             Assert.Equal("NB", report.NetworkType);
-            Assert.Equal((-1000m, -1000m, 0m), (report.Temperature, report.Humidity, report.Light));
+            Assert.Equal((-1000m, -1000m, 1m), (report.Temperature, report.Humidity, report.Light));
             Assert.Equal(Packet.Serial, report.Serial);
         }
 

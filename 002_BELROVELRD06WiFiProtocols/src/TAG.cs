@@ -68,10 +68,7 @@ namespace BELROVEL.RD06_WiFi.Protocols
                         TAG t = this.Clone();
                         t.SN = tempstr.Substring(0, 8);
 
-                        if (tempstr.Substring(8, 2) == "80")
-                        {
-                            t.IsLowVoltage = true;
-                        }
+                        t.IsLowVoltage = tempstr.Substring(8, 2) == "80";
 
                         // Battery is a big-endian value in thousandths of a volt, e.g. 0B B8 gives
                         // 3000 / 1000 = 3.000.

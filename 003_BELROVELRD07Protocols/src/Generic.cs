@@ -388,10 +388,7 @@ namespace BELROVEL.RD07.Protocols
                     {
                         TAG model = Clone();
                         model.SN = temp.Substring(0, 8);
-                        if (temp.Substring(8,2)=="80")
-                        {
-                            model.IsLowVoltage = true;
-                        }
+                        model.IsLowVoltage = temp.Substring(8,2)=="80";
                         // Tag voltage is sent in millivolts. For example, 0x0DDC = 3548 gives
                         // 3.548.
                         model.VBV = Convert.ToDecimal(Convert.ToInt32(temp.Substring(10, 4), 16)) / 1000;
@@ -446,10 +443,7 @@ namespace BELROVEL.RD07.Protocols
                     {
                         TAG model = Clone();
                         model.SN = temp.Substring(0, 8);
-                        if (temp.Substring(8,2)=="80")
-                        {
-                            model.IsLowVoltage = true;
-                        }
+                        model.IsLowVoltage = temp.Substring(8,2)=="80";
                         model.VBV = Convert.ToDecimal(Convert.ToInt32(temp.Substring(10, 4), 16)) / 1000;
                         model.Temperature = -1000;
                         string t = Convert.ToString(Convert.ToInt32(temp.Substring(14, 4), 16), 2).PadLeft(16, '0');
@@ -519,10 +513,7 @@ namespace BELROVEL.RD07.Protocols
                     {
                         TAG model = Clone();
                         model.SN = temp.Substring(0, 8);
-                        if (temp.Substring(8,2)=="80")
-                        {
-                            model.IsLowVoltage = true;
-                        }
+                        model.IsLowVoltage = temp.Substring(8,2)=="80";
                         model.VBV = Convert.ToDecimal(Convert.ToInt32(temp.Substring(10, 4), 16)) / 1000;
                         model.Temperature = -1000;
                         string t = Convert.ToString(Convert.ToInt32(temp.Substring(14, 4), 16), 2).PadLeft(16, '0');
@@ -594,10 +585,8 @@ namespace BELROVEL.RD07.Protocols
                 for (int i = 0; i < temperatures.Length; i++)
                 {
                     string temp = temperatures[i];
-                    // Shorter records are skipped. However, fields read up to character 38, so a
-                    // record of 20 to 37 characters throws here. That exception propagates out of
-                    // Analysis, which then returns null.
-                    if (temp.Length >= 20)
+                    // Fields are read up to character 38, so shorter records are skipped.
+                    if (temp.Length >= 38)
                     {
                         TAG model = Clone();
                         // If the record's date fails to parse, RTC stays at the receive time

@@ -360,13 +360,14 @@ namespace BELROVEL.AVL11.Protocols
                     {
                         //Temperature
                         string tmpPack = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, DataLength + 16, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
-                        // The top two bits of the first byte are flags. Only the low 6 bits are
-                        // joined with the next byte as hex digits.
+                        // The top two bits of the first byte are flags, bit 6 being the sign. Only
+                        // the low 6 bits are joined with the next byte as hex digits.
                         int tmpSign = Convert.ToInt32(tmpPack.Substring(1, 1));
                         //补位
                         tmpPack = "00" + tmpPack.Substring(2, 6);
                         //拼接
                         CData.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(tmpPack, 2), 16) + BitConverter.ToString(data, DataLength + 17, 1), 16)) / 100);
+                        if (tmpSign == 1) { CData.Temperature = CData.Temperature * Convert.ToDecimal(-1); }
                     }
                     catch (Exception)
                     {

@@ -60,13 +60,10 @@ namespace BELROVEL.AVL11.Protocols
                     string item = _tagIDList[i];
                     if (item.Length == 16)
                     {
-                        // The clone carries over this template's field values, including
-                        // IsLowVoltage, which is only ever set to true here.
+                        // The clone carries over this template's field values; IsLowVoltage is
+                        // set from the record's status byte.
                         TAG tag = Clone();
-                        if (item.Substring(0, 2) == "80")
-                        {
-                            tag.IsLowVoltage = true;
-                        }
+                        tag.IsLowVoltage = item.Substring(0, 2) == "80";
                         tag.SN = item.Substring(2, 8);
                         // The temperature stays at -1000 when the top bit of the temperature word
                         // is set.
@@ -110,10 +107,7 @@ namespace BELROVEL.AVL11.Protocols
                     if (item.Length == 16)
                     {
                         TAG tag = Clone();
-                        if (item.Substring(0, 2) == "80")
-                        {
-                            tag.IsLowVoltage = true;
-                        }
+                        tag.IsLowVoltage = item.Substring(0, 2) == "80";
                         tag.SN = item.Substring(2, 8);
                         tag.Temperature = Convert.ToDecimal(-1000);
 

@@ -354,7 +354,7 @@ namespace BELROVEL.AVL19.Protocols
                     try
                     {
                         // Only the low 6 bits of the first byte are used as the high part of the
-                        // value. The top two bits are cleared first.
+                        // value. The top two bits are cleared first; bit 6 is the sign.
                         String tempString = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, Index + 16, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');//温度正负数处理
                         int tempWhole = System.Convert.ToInt32(tempString.Substring(1, 1));
                         tempString = "00" + tempString.Substring(2);
@@ -363,6 +363,7 @@ namespace BELROVEL.AVL19.Protocols
                         // example, 0x09 0x2C gives "92C" = 2348, which is 23.48. Any parse failure
                         // sets the temperature to 0.
                         value.Temperature = Convert.ToDecimal(System.Convert.ToDouble(Convert.ToInt32(System.Convert.ToString(Convert.ToInt32(tempString, 2), 16) + BitConverter.ToString(data, Index + 17, 1), 16)) / 100);
+                        if (tempWhole == 1) value.Temperature = value.Temperature * -1;
                     }
                     catch (Exception) { value.Temperature = 0; }
 

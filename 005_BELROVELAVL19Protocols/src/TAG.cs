@@ -87,7 +87,7 @@ namespace BELROVEL.AVL19.Protocols
                         // tag.
                         t = this.Clone();
                         t.SN = t06.Substring(0, 8);
-                        if (t06.Substring(8, 2) == "80") t.IsLowVoltage = true; //低電壓
+                        t.IsLowVoltage = t06.Substring(8, 2) == "80"; //低電壓
 
                         // Characters 10-13 are millivolts in hex, e.g. "0C80" gives 3200 / 1000 =
                         // 3.2 volts.

@@ -76,8 +76,8 @@ namespace BELROVEL.LoRa.Protocols
                         Tag.SN = tag.Substring(0, 8);
 
                         // Only a status byte of exactly 0x80 sets the low-voltage flag; every
-                        // other value leaves it as cloned.
-                        if (tag.Substring(8, 2) == "80") Tag.IsLowVoltage = true;
+                        // other value clears it.
+                        Tag.IsLowVoltage = tag.Substring(8, 2) == "80";
 
                         // Millivolts: hex 0E10 (3600) gives 3.600.
                         Tag.VBV = Convert.ToDecimal(Convert.ToInt32(tag.Substring(10, 4), 16)) / 1000;

@@ -41,12 +41,9 @@ namespace BELROVEL.LoRa_WiFi.Protocols
                     {
                         Sensor item = this.Clone();
                         item.SN = sensorID.Substring(0, 8);
-                        // A status byte of exactly 0x80 flags low voltage; any other value leaves
-                        // the flag as copied.
-                        if (sensorID.Substring(8, 2) == "80")
-                        {
-                            item.IsLowVoltage = true;
-                        }
+                        // A status byte of exactly 0x80 flags low voltage; any other value clears
+                        // the flag.
+                        item.IsLowVoltage = sensorID.Substring(8, 2) == "80";
                         // Millivolts stored as big-endian 16 bits, so 0x0E10 = 3600 gives 3.600 V.
                         item.VBV = Convert.ToDecimal(Convert.ToInt32(sensorID.Substring(10, 4), 16)) / 1000;
                         item.Temperature = -1000;

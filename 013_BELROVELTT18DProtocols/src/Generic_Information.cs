@@ -436,7 +436,7 @@ namespace BELROVEL.TT18D.Protocols
                     package.Humidity = -1000;
                 }
 
-                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 1 : 0;
+                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 0 : 1;
             }
 
          }
@@ -664,7 +664,7 @@ namespace BELROVEL.TT18D.Protocols
                     //无效的数据
                     package.Humidity = -1000;
                 }
-                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 1 : 0;
+                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 0 : 1;
             }
 
         }
