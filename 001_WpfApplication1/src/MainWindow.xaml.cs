@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -20,6 +21,8 @@ namespace WpfApplication1
         private TcpListener _TcpListener;
         private TcpClient _TcpClient;
         protected NetworkStream _NetStream;
+        // Bytes read from the device that don't yet make a whole report.
+        private List<byte> _Received = new List<byte>();
 
         public MainWindow()
         {
@@ -32,12 +35,21 @@ namespace WpfApplication1
         {
             if (this._IsRun == true) { return; }
 
-            // A port that isn't a number throws here, before the listener starts, and _IsRun stays
-            // false.
-            int port = Convert.ToInt32(txtPort.Text.Trim());
+            // A port that isn't a number, is out of range or is in use is told in the log, and the
+            // listener stays stopped with _IsRun false.
+            int port;
+            try
+            {
+                port = Convert.ToInt32(txtPort.Text.Trim());
 
-            _TcpListener = new TcpListener(new IPEndPoint(IPAddress.Any, port));
-            _TcpListener.Start();
+                _TcpListener = new TcpListener(new IPEndPoint(IPAddress.Any, port));
+                _TcpListener.Start();
+            }
+            catch (Exception ex)
+            {
+                Print(ex.Message);
+                return;
+            }
            
             _IsRun = true;
 
@@ -48,6 +60,15 @@ namespace WpfApplication1
                 while (_IsRun)
                 {
                     #region [ 探頭是否有連線進來 ]
+
+                    // A device that closed or dropped its connection reads as readable with nothing
+                    // to read: it is released, and a new connection is awaited below.
+                    if (_TcpClient != null && _TcpClient.Client.Poll(0, SelectMode.SelectRead) && _TcpClient.Available == 0)
+                    {
+                        _TcpClient.Close();
+                        _TcpClient = null;
+                        _Received.Clear();
+                    }
 
                     if (_TcpClient == null)
                     {
@@ -69,17 +90,24 @@ namespace WpfApplication1
                     #region [ TCP Data Revice ]
 
                     // Checked on every loop pass with no wait between passes, so the loop keeps
-                    // polling while no data is buffered. Only one client is ever accepted, because
-                    // _TcpClient is never reset to null.
+                    // polling while no data is buffered.
                     if (_TcpClient.Connected && _NetStream.DataAvailable)
                     {
                         byte[] data = null;
-                        // Available reports only the bytes already buffered, so a packet split
-                        // across reads reaches Analysis in pieces, and two packets that arrive
-                        // together reach it as one buffer.
+                        // Available reports only the bytes already buffered, so a read may hold part
+                        // of a report or more than one: they are gathered in _Received.
                         data = new byte[_TcpClient.Available];
-                        _NetStream.Read(data, 0, data.Length);
-                        
+                        _Received.AddRange(data.Take(_NetStream.Read(data, 0, data.Length)));
+                    }
+
+                    // One whole report a pass is cut from the bytes received; a report not yet
+                    // complete waits for the next read.
+                    int length = ReportLength(_Received);
+                    if (length > 0)
+                    {
+                        byte[] data = _Received.GetRange(0, length).ToArray();
+                        _Received.RemoveRange(0, length);
+
                         string strHex = BitConverter.ToString(data, 0, data.Length).Replace("-", "");
                         string strAscII = Encoding.ASCII.GetString(data, 0, data.Length).Trim((char)0x00);
 
@@ -112,6 +140,27 @@ namespace WpfApplication1
                 rtbLog.AppendText(msg);
                 rtbLog.ScrollToEnd();
             }));
+        }
+
+        /// <summary>
+        /// The length of the report that starts the received bytes, or 0 while it is incomplete.
+        /// As Generic.Analysis reads it, a report is the 26-byte header, the LAC/CI, alarm and tag
+        /// blocks, each a 2-byte big-endian length and its payload, then the 6-byte trailer.
+        /// Bytes without "$$" at 4-5 are not a report and are handed on whole.
+        /// </summary>
+        private int ReportLength(List<byte> received)
+        {
+            if (received.Count < 6) { return 0; }
+            if (received[4] != (byte)'$' || received[5] != (byte)'$') { return received.Count; }
+
+            int length = 26;
+            for (int block = 0; block < 3; block++)
+            {
+                if (received.Count < length + 2) { return 0; }
+                length += received[length] * 256 + received[length + 1] + 2;
+            }
+            length += 6;
+            return received.Count < length ? 0 : length;
         }
 
         public int Analysis(byte[] data)
