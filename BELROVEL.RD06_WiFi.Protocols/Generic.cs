@@ -117,10 +117,7 @@ namespace BELROVEL.RD06_WiFi.Protocols
                 if (alarm_length > 0)
                 {
                     rpt.Alram = BitConverter.ToString(data, alarm_index + 2, 1).Replace("-", "");
-                    byte[] temp = new byte[1];
-                    Array.Copy(data, alarm_index + 3, temp, 0, 1);
-                    var terminalContent = Convert.ToString(temp[0], 2).PadLeft(8, '0');
-                    rpt.TerminalInfo = terminalContent;
+                    rpt.TerminalInfo = Convert.ToString(data[alarm_index + 3], 2).PadLeft(8, '0');
                     // Voltages are big-endian values in hundredths, e.g. 01 2C gives 300 / 100 =
                     // 3.00.
                     rpt.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, alarm_index + 6, 2).Replace("-", ""), 16)) / 100d);
@@ -129,19 +126,19 @@ namespace BELROVEL.RD06_WiFi.Protocols
 
                 // The tag block starts after the alarm block's two length bytes and payload, even
                 // when the alarm length is zero.
-                int temp_index = alarm_index + alarm_length + 2;
-                var temp_length = data[temp_index] * 256 + data[temp_index + 1];
-                if (temp_length > 0)
+                int tag_index = alarm_index + alarm_length + 2;
+                var tag_length = data[tag_index] * 256 + data[tag_index + 1];
+                if (tag_length > 0)
                 {
-                    // The copy keeps the two length bytes, so the tag data in areaserial starts at
+                    // The copy keeps the two length bytes, so the tag data in tag_block starts at
                     // index 2; the length must not run past the end of data or Array.Copy throws.
-                    byte[] areaserial = new byte[temp_length + 2];
-                    Array.Copy(data, temp_index, areaserial, 0, areaserial.Length);
+                    byte[] tag_block = new byte[tag_length + 2];
+                    Array.Copy(data, tag_index, tag_block, 0, tag_block.Length);
                     // Tag records are decoded only when the first payload byte is zero; otherwise
                     // TagList stays null.
-                    if (Convert.ToInt32(BitConverter.ToString(areaserial, 2, 1), 16) == 0)
+                    if (Convert.ToInt32(BitConverter.ToString(tag_block, 2, 1), 16) == 0)
                     {
-                        rpt.TagList = GetTAG06List(areaserial);
+                        rpt.TagList = GetTAG06List(tag_block);
                     }
                 }
                 // Serial is read as a big-endian 16-bit value six bytes before the end of the
