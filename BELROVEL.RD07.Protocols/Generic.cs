@@ -141,18 +141,18 @@ namespace BELROVEL.RD07.Protocols
                 model.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss",
                     null);
 
-                int lacLength = 26;
+                int lacIndex = 26;
                 // The 2-byte big-endian block length excludes itself. A length of 0 leaves LACCI
                 // as "". A length of exactly 10 is split into mcc|mnc|loc, and any other positive
                 // length keeps only the first 4 bytes as hex.
-                int lac_cilen = data[lacLength] * 256 + data[(lacLength + 1)];
-                if (lac_cilen > 0)
+                int lacLength = data[lacIndex] * 256 + data[(lacIndex + 1)];
+                if (lacLength > 0)
                 {
-                    if (lac_cilen == 10)
+                    if (lacLength == 10)
                     {
-                        string mcc = BitConverter.ToString(data, (lacLength + 2), 6).Replace("-", "");
-                        string mnc = BitConverter.ToString(data, (lacLength + 8), 2).Replace("-", "");
-                        string loc = BitConverter.ToString(data, (lacLength + 10), 2).Replace("-", "");
+                        string mcc = BitConverter.ToString(data, (lacIndex + 2), 6).Replace("-", "");
+                        string mnc = BitConverter.ToString(data, (lacIndex + 8), 2).Replace("-", "");
+                        string loc = BitConverter.ToString(data, (lacIndex + 10), 2).Replace("-", "");
                         // A 2-byte field always yields 4 hex digits, so this always drops the
                         // first digit. For example, "0460" becomes "460".
                         mnc = mnc.Length > 3 ? mnc.Substring(1) : mnc;
@@ -171,43 +171,40 @@ namespace BELROVEL.RD07.Protocols
                     }
                     else
                     {
-                        model.LACCI = BitConverter.ToString(data, (lacLength + 2), 4).Replace("-", "");
+                        model.LACCI = BitConverter.ToString(data, (lacIndex + 2), 4).Replace("-", "");
                     }
                 }
 
                 // The alarm block starts right after the LAC/CI payload plus its 2-byte length.
-                int al = lacLength + lac_cilen + 2;
-                int alramlen = data[al] * 256 + data[(al + 1)];
+                int alarmIndex = lacIndex + lacLength + 2;
+                int alarmLength = data[alarmIndex] * 256 + data[(alarmIndex + 1)];
                 // The alarm block is read only when its length is non-zero. When it is read, at
                 // least 8 payload bytes are assumed: alarm, status, CSQ, GSM status, then two
                 // 2-byte voltages. When it is skipped, the constructor defaults stay in place:
                 // "AA", "" and -1000.
-                if (alramlen > 0)
+                if (alarmLength > 0)
                 {
-                    model.Alram = BitConverter.ToString(data, (al + 2), 1).Replace("-", "");
-                    byte[] temp = new byte[1];
-                    Array.Copy(data, (al + 3), temp, 0, 1);
-                    string t = Convert.ToString(temp[0], 2).PadLeft(8, '0');
-                    model.TerminalInfo = t;
-                    model.GSMCSQ = data[(al + 4)];
+                    model.Alram = BitConverter.ToString(data, (alarmIndex + 2), 1).Replace("-", "");
+                    model.TerminalInfo = Convert.ToString(data[alarmIndex + 3], 2).PadLeft(8, '0');
+                    model.GSMCSQ = data[(alarmIndex + 4)];
                     model.GSMStatus =
-                        Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, (al + 5), 1).Replace("-", ""), 16),
+                        Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, (alarmIndex + 5), 1).Replace("-", ""), 16),
                             2).PadLeft(8, '0');
                     // The voltage is sent in hundredths. For example, 0x0190 = 400 gives 4.00.
                     model.VBV = Convert.ToDecimal((Convert.ToDouble(
                                                       Convert.ToInt32(
-                                                          BitConverter.ToString(data, (al + 6), 2).Replace("-", ""),
+                                                          BitConverter.ToString(data, (alarmIndex + 6), 2).Replace("-", ""),
                                                           16))) /
                                                   100);
                     model.VCV = Convert.ToDecimal((Convert.ToDouble(
                                                       Convert.ToInt32(
-                                                          BitConverter.ToString(data, (al + 8), 2).Replace("-", ""),
+                                                          BitConverter.ToString(data, (alarmIndex + 8), 2).Replace("-", ""),
                                                           16))) /
                                                   100);
                 }
 
                 //TAG
-                int tagIndex = al + alramlen + 2;
+                int tagIndex = alarmIndex + alarmLength + 2;
                 // The tag block starts right after the alarm block. It is a 2-byte big-endian
                 // length, and that length does not count its own two bytes, so tagLen + 2 bytes
                 // are copied. If the length runs past the end of data, Array.Copy throws and the
@@ -226,20 +223,16 @@ namespace BELROVEL.RD07.Protocols
                         case 0x00: //GPS tag
                             break;
                         case 0x01: //24小时在线
-                            string tag0701 = GetTAG06List(bytes);
-                            model.Tag0708List = new TAG().ConvertTag0708(tag0701, 0);
+                            model.Tag0708List = new TAG().ConvertTag0708(GetTAG06List(bytes), 0);
                             break;
                         case 0x02: //环境sensor tag
-                            string tag0702 = GetTAG06List(bytes);
-                            model.Tag07CList = new TAG().ConvertTag07C(tag0702);
+                            model.Tag07CList = new TAG().ConvertTag07C(GetTAG06List(bytes));
                             break;
                         case 0x04: //油气 sensor tag
-                            string tag0704 = GetTAG06List(bytes);
-                            model.Tag0708List = new TAG().ConvertTag0708(tag0704, 1);
+                            model.Tag0708List = new TAG().ConvertTag0708(GetTAG06List(bytes), 1);
                             break;
                         case 0x08: //转运 tag
-                            string tag0708 = GetTAG06List(bytes);
-                            model.Tag11List = new TAG().ConvertTag11(tag0708);
+                            model.Tag11List = new TAG().ConvertTag11(GetTAG06List(bytes));
                             break;
                         case 0x03: //设备备用电池电量
                             break;
@@ -254,7 +247,7 @@ namespace BELROVEL.RD07.Protocols
                 model.Serial = Convert.ToInt32(BitConverter.ToString(data, (data.Length - 6), 2).Replace("-", ""), 16).ToString();
                 return model;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -286,7 +279,7 @@ namespace BELROVEL.RD07.Protocols
 
                 return tags.Trim(',');
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return "";
             }
@@ -378,12 +371,12 @@ namespace BELROVEL.RD07.Protocols
         {
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] temperatures = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
 
-                for (int i = 0; i < temperatures.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string temp = temperatures[i];
+                    string temp = records[i];
                     if (type == 0)
                     {
                         TAG model = Clone();
@@ -502,11 +495,11 @@ namespace BELROVEL.RD07.Protocols
         {
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] temperatures = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
-                for (int i = 0; i < temperatures.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string temp = temperatures[i];
+                    string temp = records[i];
                     // Records shorter than 36 hex characters (18 bytes) are skipped silently
                     // because every field up to the RTC is required.
                     if (temp.Length >= 36)
@@ -580,11 +573,11 @@ namespace BELROVEL.RD07.Protocols
         {
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] temperatures = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
-                for (int i = 0; i < temperatures.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string temp = temperatures[i];
+                    string temp = records[i];
                     // Fields are read up to character 38, so shorter records are skipped.
                     if (temp.Length >= 38)
                     {
@@ -596,8 +589,7 @@ namespace BELROVEL.RD07.Protocols
                         // Status bits as an 8-character binary string, most significant bit first.
                         // Per the summary, BIT2 is the illegal-move flag and BIT0 is the lamp
                         // flag.
-                        string t = Convert.ToString(Convert.ToInt32(temp.Substring(8, 2), 16), 2).PadLeft(8, '0');
-                        model.TagStatus = t;
+                        model.TagStatus = Convert.ToString(Convert.ToInt32(temp.Substring(8, 2), 16), 2).PadLeft(8, '0');
                         model.VBV = Convert.ToDecimal(Convert.ToInt32(temp.Substring(10, 4), 16)) / 1000;
                         // V and A are sent in milli-units and stored in whole units. For example,
                         // 0x03E8 gives 1.0.
@@ -607,7 +599,7 @@ namespace BELROVEL.RD07.Protocols
                         // as 0.
                         model.Switch = Convert.ToInt32(temp.Substring(22, 2), 16) == 0 ? 1 : 0;
 
-                        model.RSSI = Convert.ToInt32(Convert.ToInt32(temp.Substring(24, 2), 16)) * -1;
+                        model.RSSI = Convert.ToInt32(temp.Substring(24, 2), 16) * -1;
                         string rtcOne = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
                         string rtcTwo = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
                         string rtcThree = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
