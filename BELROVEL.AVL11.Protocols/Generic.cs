@@ -276,151 +276,149 @@ namespace BELROVEL.AVL11.Protocols
                     CData.Mileage = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 19, 3).Replace("-", ""), 16)) / 1000);
 
                     //-----------------------
-                    byte[] packet = new byte[2];
+                    byte[] courseFlagsBytes = new byte[2];
                     // The first byte holds the fix and hemisphere flags. The second byte holds the
                     // low 8 bits of the heading.
-                    Array.Copy(data, index + 22, packet, 0, 2);
+                    Array.Copy(data, index + 22, courseFlagsBytes, 0, 2);
                     // The padded binary string puts the most significant bit first, so character 7
                     // is bit 0.
-                    string tmp = Convert.ToString(packet[0], 2).PadLeft(8, '0');
-                    CData.GPRMCState = Convert.ToBoolean(int.Parse(tmp.Substring(4, 1))) ? "A" : "V";
-                    CData.NS = Convert.ToBoolean(int.Parse(tmp.Substring(5, 1))) ? "N" : "S";
-                    CData.WE = Convert.ToBoolean(int.Parse(tmp.Substring(6, 1))) ? "W" : "E";
+                    string courseFlagsString = Convert.ToString(courseFlagsBytes[0], 2).PadLeft(8, '0');
+                    CData.GPRMCState = Convert.ToBoolean(int.Parse(courseFlagsString.Substring(4, 1))) ? "A" : "V";
+                    CData.NS = Convert.ToBoolean(int.Parse(courseFlagsString.Substring(5, 1))) ? "N" : "S";
+                    CData.WE = Convert.ToBoolean(int.Parse(courseFlagsString.Substring(6, 1))) ? "W" : "E";
                     // Bit 0 is the ninth heading bit, which allows headings up to 511. For
                     // example, bit 0 set with a second byte of 0x2C (44) gives 256 + 44 = 300.
-                    int x = Convert.ToInt32(tmp.Substring(7, 1)) * 256;
-                    CData.Direction = Convert.ToInt32(BitConverter.ToString(packet, 1, 1), 16) + x;
+                    int ninthBit = Convert.ToInt32(courseFlagsString.Substring(7, 1)) * 256;
+                    CData.Direction = Convert.ToInt32(BitConverter.ToString(courseFlagsBytes, 1, 1), 16) + ninthBit;
 
                     // This must run after NS and WE are set. South and west make the value
                     // negative.
-                    if (CData.NS.ToUpper() == "S") { CData.Lat = CData.Lat * Convert.ToDecimal(-1); }
-                    if (CData.WE.ToUpper() != "E") { CData.Lng = CData.Lng * Convert.ToDecimal(-1); }
+                    if (CData.NS.ToUpper() == "S") { CData.Lat = CData.Lat * -1; }
+                    if (CData.WE.ToUpper() != "E") { CData.Lng = CData.Lng * -1; }
                     //-----------------------
                 }
 
                 // The next section starts after this one's 2-byte length plus its payload.
-                int LACCILength = index + GPRSLength + 2;
+                int LACCIIndex = index + GPRSLength + 2;
                 // When this length is 0, LACCI stays null. Otherwise only the first 4 payload
                 // bytes (LAC and CI) are kept as hex.
-                int LACCIState = data[LACCILength] * 256 + data[(LACCILength + 1)];
-                if (LACCIState > 0)
+                int LACCILength = data[LACCIIndex] * 256 + data[(LACCIIndex + 1)];
+                if (LACCILength > 0)
                 {
                     ////LACCI[Length(2 Bytes) | LAC(2 Bytes) | CI(2 Bytes) | NULL(0~256Bytes)]
                     ////LAC和CI
-                    CData.LACCI = BitConverter.ToString(data, LACCILength + 2, 4).Replace("-", "");
+                    CData.LACCI = BitConverter.ToString(data, LACCIIndex + 2, 4).Replace("-", "");
                 }
 
                 //Status
-                int DataLength = LACCILength + LACCIState + 2;
+                int StatusIndex = LACCIIndex + LACCILength + 2;
                 // When the status section is empty, every field up to the temperature keeps its
                 // default.
-                int Length = data[DataLength] * 256 + data[(DataLength + 1)];
-                if (Length > 0)
+                int StatusLength = data[StatusIndex] * 256 + data[(StatusIndex + 1)];
+                if (StatusLength > 0)
                 {
                     //Alram
-                    CData.Alram = BitConverter.ToString(data, DataLength + 2, 1).Replace("-", "");
+                    CData.Alram = BitConverter.ToString(data, StatusIndex + 2, 1).Replace("-", "");
                     //VCS & Terminal & isEndPack
-                    byte[] VCS = new byte[1];
-                    Array.Copy(data, DataLength + 3, VCS, 0, 1);
                     // Character 0 is bit 7 (ACC) and character 1 is bit 6 (last packet).
                     // TerminalInfo keeps all 8 bits.
-                    string VCSFlag = Convert.ToString(VCS[0], 2).PadLeft(8, '0');
+                    string VCSFlag = Convert.ToString(data[StatusIndex + 3], 2).PadLeft(8, '0');
                     CData.VCS = VCSFlag.Substring(0, 1);
                     CData.isEndPack = Convert.ToInt32(VCSFlag.Substring(1, 1));
                     CData.TerminalInfo = VCSFlag;
 
                     //Status
-                    CData.Status = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, DataLength + 4, 2).Replace("-", ""), 16), 2);
+                    CData.Status = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 4, 2).Replace("-", ""), 16), 2);
                     // The conversion drops leading zeros, so the result is left-padded back to 16
                     // bits.
-                    int StatusLength = CData.Status.Length;
-                    string VZ = "";
-                    for (int i = 0; i < 16 - StatusLength; i++)
+                    int StatusDigits = CData.Status.Length;
+                    string Zeros = "";
+                    for (int i = 0; i < 16 - StatusDigits; i++)
                     {
-                        VZ += "0";
+                        Zeros += "0";
                     }
                     // The top 4 bits are dropped, leaving 12 flag characters with the highest bit
                     // first.
-                    CData.Status = (VZ + CData.Status).Substring(4);
+                    CData.Status = (Zeros + CData.Status).Substring(4);
                     //GSMSCQ
-                    CData.GSMCSQ = data[DataLength + 6];
+                    CData.GSMCSQ = data[StatusIndex + 6];
                     //GSMStatus
-                    CData.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, DataLength + 7, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                    CData.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 7, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                     //VBV
-                    CData.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, DataLength + 8, 2).Replace("-", ""), 16)) / 100);
+                    CData.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 8, 2).Replace("-", ""), 16)) / 100);
                     //VCV
-                    CData.VCV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, DataLength + 10, 2).Replace("-", ""), 16)) / 100);
+                    CData.VCV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 10, 2).Replace("-", ""), 16)) / 100);
                     //ADA
-                    CData.ADA = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, DataLength + 12, 2).Replace("-", ""), 16)) / 100);
+                    CData.ADA = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 12, 2).Replace("-", ""), 16)) / 100);
                     //ADB
-                    CData.ADB = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, DataLength + 14, 2).Replace("-", ""), 16)) / 100);
+                    CData.ADB = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 14, 2).Replace("-", ""), 16)) / 100);
 
                     // A failure here only zeroes Temperature. It does not discard the packet.
                     try
                     {
                         //Temperature
-                        string tmpPack = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, DataLength + 16, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                        string tmpPack = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, StatusIndex + 16, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                         // The top two bits of the first byte are flags, bit 6 being the sign. Only
                         // the low 6 bits are joined with the next byte as hex digits.
                         int tmpSign = Convert.ToInt32(tmpPack.Substring(1, 1));
                         //补位
                         tmpPack = "00" + tmpPack.Substring(2, 6);
                         //拼接
-                        CData.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(tmpPack, 2), 16) + BitConverter.ToString(data, DataLength + 17, 1), 16)) / 100);
-                        if (tmpSign == 1) { CData.Temperature = CData.Temperature * Convert.ToDecimal(-1); }
+                        CData.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(tmpPack, 2), 16) + BitConverter.ToString(data, StatusIndex + 17, 1), 16)) / 100);
+                        if (tmpSign == 1) { CData.Temperature = CData.Temperature * -1; }
                     }
                     catch (Exception)
                     {
                         // Zero is the fallback value when the temperature bytes cannot be parsed.
-                        CData.Temperature = Convert.ToDecimal(0);
+                        CData.Temperature = 0;
                     }
                 }
 
                 //可选部分
-                int RFIDLength = DataLength + Length + 2;
+                int RFIDIndex = StatusIndex + StatusLength + 2;
                 // Each optional section is length-prefixed like the others. A length of 0 leaves
                 // its string null.
-                int RFIDState = data[RFIDLength] * 256 + data[(RFIDLength + 1)];
-                if (RFIDState > 0)
+                int RFIDLength = data[RFIDIndex] * 256 + data[(RFIDIndex + 1)];
+                if (RFIDLength > 0)
                 {
                     // The copy keeps the 2 length bytes, so the helpers find the count at offset 2
                     // and the size at offset 3.
-                    byte[] RFID = new byte[RFIDState + 2];
-                    Array.Copy(data, RFIDLength, RFID, 0, RFID.Length);
+                    byte[] RFID = new byte[RFIDLength + 2];
+                    Array.Copy(data, RFIDIndex, RFID, 0, RFID.Length);
                     CData.RFID = GetCardList(RFID);
                 }
                 // Sections are read in order: RFID, UHF, M1, tag IDs, temperatures. Each offset
                 // depends on the previous section's length.
-                int UHFLength = RFIDLength + RFIDState + 2;
-                int UHFState = data[UHFLength] * 256 + data[(UHFLength + 1)];
-                if (UHFState > 0)
+                int UHFIndex = RFIDIndex + RFIDLength + 2;
+                int UHFLength = data[UHFIndex] * 256 + data[(UHFIndex + 1)];
+                if (UHFLength > 0)
                 {
-                    byte[] UHF = new byte[UHFState + 2];
-                    Array.Copy(data, UHFLength, UHF, 0, UHF.Length);
+                    byte[] UHF = new byte[UHFLength + 2];
+                    Array.Copy(data, UHFIndex, UHF, 0, UHF.Length);
                     CData.UHF = GetCardList(UHF);
                 }
-                int M1Length = UHFLength + UHFState + 2;
-                int M1State = data[M1Length] * 256 + data[(M1Length + 1)];
-                if (M1State > 0)
+                int M1Index = UHFIndex + UHFLength + 2;
+                int M1Length = data[M1Index] * 256 + data[(M1Index + 1)];
+                if (M1Length > 0)
                 {
-                    byte[] M1 = new byte[M1State + 2];
-                    Array.Copy(data, M1Length, M1, 0, M1.Length);
+                    byte[] M1 = new byte[M1Length + 2];
+                    Array.Copy(data, M1Index, M1, 0, M1.Length);
                     CData.M1 = GetCardList(M1);
                 }
-                int TagIDLength = M1Length + M1State + 2;
-                int TagIDState = data[TagIDLength] * 256 + data[(TagIDLength + 1)];
-                if (TagIDState > 0)
+                int TagIDIndex = M1Index + M1Length + 2;
+                int TagIDLength = data[TagIDIndex] * 256 + data[(TagIDIndex + 1)];
+                if (TagIDLength > 0)
                 {
-                    byte[] TempTagID = new byte[TagIDState + 2];
-                    Array.Copy(data, TagIDLength, TempTagID, 0, TempTagID.Length);
+                    byte[] TempTagID = new byte[TagIDLength + 2];
+                    Array.Copy(data, TagIDIndex, TempTagID, 0, TempTagID.Length);
                     CData.TagIDList = GetCardList(TempTagID);
                 }
-                int TemperatureLength = TagIDLength + TagIDState + 2;
-                int TemperatureState = data[TemperatureLength] * 256 + data[(TemperatureLength + 1)];
-                if (TemperatureState > 0)
+                int TemperatureIndex = TagIDIndex + TagIDLength + 2;
+                int TemperatureLength = data[TemperatureIndex] * 256 + data[(TemperatureIndex + 1)];
+                if (TemperatureLength > 0)
                 {
-                    byte[] Temperature = new byte[TemperatureState + 2];
-                    Array.Copy(data, TemperatureLength, Temperature, 0, Temperature.Length);
+                    byte[] Temperature = new byte[TemperatureLength + 2];
+                    Array.Copy(data, TemperatureIndex, Temperature, 0, Temperature.Length);
                     CData.TemperatureList = GetTemperatureList(Temperature);
                 }
                 //Serial
@@ -451,16 +449,16 @@ namespace BELROVEL.AVL11.Protocols
             {
                 // Offset 2 holds the record count. Offset 3 holds the size of each record in
                 // bytes.
-                int MainID = Convert.ToInt32(BitConverter.ToString(temp, 2, 1), 16);
-                int ChlID = Convert.ToInt32(BitConverter.ToString(temp, 3, 1), 16);
+                int Count = Convert.ToInt32(BitConverter.ToString(temp, 2, 1), 16);
+                int Size = Convert.ToInt32(BitConverter.ToString(temp, 3, 1), 16);
 
 
-                string AVL09_1 = "";
+                string Records = "";
 
-                for (int i = 0; i < MainID; i++)
+                for (int i = 0; i < Count; i++)
                 {
                     // Records are packed back to back after the 4-byte header.
-                    string temperature = BitConverter.ToString(temp, 4 + ChlID * i, ChlID).Replace("-", "");
+                    string temperature = BitConverter.ToString(temp, 4 + Size * i, Size).Replace("-", "");
                     string result = "";
                     // A record needs at least 12 bytes (24 hex digits). Shorter records add an
                     // empty entry between commas.
@@ -494,11 +492,11 @@ namespace BELROVEL.AVL11.Protocols
                         result += Convert.ToDouble(Convert.ToInt32(_tmpString.Substring(2, _tmpString.Length - 2).PadLeft(16, '0'), 2)) / 100 + "";
 
                     }
-                    AVL09_1 += result + ",";
+                    Records += result + ",";
                 }
                 // Only leading and trailing commas are removed. Empty entries inside the list
                 // remain.
-                Returns = AVL09_1.Trim(',');
+                Returns = Records.Trim(',');
             }
             catch (Exception)
             {
@@ -516,20 +514,20 @@ namespace BELROVEL.AVL11.Protocols
             string Returns;
             try
             {
-                int MainID = Convert.ToInt32(BitConverter.ToString(temp, 2, 1), 16);
-                int ChlID = Convert.ToInt32(BitConverter.ToString(temp, 3, 1), 16);
+                int Count = Convert.ToInt32(BitConverter.ToString(temp, 2, 1), 16);
+                int Digits = Convert.ToInt32(BitConverter.ToString(temp, 3, 1), 16);
                 //获取每段的数据
-                int eLen = ChlID % 2 > 0 ? ChlID / 2 + 1 : ChlID / 2;
+                int eLen = Digits % 2 > 0 ? Digits / 2 + 1 : Digits / 2;
 
 
-                string AVL09_1 = "";
-                for (int i = 0; i < MainID; i++)
+                string Records = "";
+                for (int i = 0; i < Count; i++)
                 {
-                    // Leading nibbles are removed to give exactly ChlID digits. For example, 3
+                    // Leading nibbles are removed to give exactly Digits digits. For example, 3
                     // bytes give 6 digits, and dropping 1 leaves 5.
-                    AVL09_1 += BitConverter.ToString(temp, 4 + eLen * i, eLen).Replace("-", "").Substring(eLen * 2 - ChlID) + ",";
+                    Records += BitConverter.ToString(temp, 4 + eLen * i, eLen).Replace("-", "").Substring(eLen * 2 - Digits) + ",";
                 }
-                Returns = AVL09_1.Trim(',');
+                Returns = Records.Trim(',');
             }
             catch (Exception)
             {

@@ -37,9 +37,9 @@ namespace BELROVEL.AVL11.Protocols
         public TAG()
         {
             // -1000 marks a value that was not read.
-            Temperature = Convert.ToDecimal(-1000);
-            Humidity = Convert.ToDecimal(-1000);
-            VBV = Convert.ToDecimal(-1000);
+            Temperature = -1000;
+            Humidity = -1000;
+            VBV = -1000;
         }
 
 
@@ -53,11 +53,11 @@ namespace BELROVEL.AVL11.Protocols
             // Null or empty input returns null. Input with no valid entries returns an empty list.
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] _tagIDList = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
-                for (int i = 0; i < _tagIDList.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string item = _tagIDList[i];
+                    string item = records[i];
                     if (item.Length == 16)
                     {
                         // The clone carries over this template's field values; IsLowVoltage is
@@ -67,7 +67,7 @@ namespace BELROVEL.AVL11.Protocols
                         tag.SN = item.Substring(2, 8);
                         // The temperature stays at -1000 when the top bit of the temperature word
                         // is set.
-                        tag.Temperature = Convert.ToDecimal(-1000);
+                        tag.Temperature = -1000;
                         string tmpString = Convert.ToString(Convert.ToInt32(item.Substring(10, 4), 16), 2).PadLeft(16, '0');
                         //正负号
                         if (tmpString.Substring(0, 1) == "0")
@@ -77,7 +77,7 @@ namespace BELROVEL.AVL11.Protocols
                             tag.Temperature = Convert.ToDecimal(Convert.ToInt32(tmpString.Substring(2, tmpString.Length - 2).PadLeft(16, '0'), 2)) / 100;
                             if (tmpString.Substring(1, 1) == "1")
                             {
-                                tag.Temperature = tag.Temperature * Convert.ToDecimal(-1);
+                                tag.Temperature = tag.Temperature * -1;
                             }
                         }
                         // The humidity byte is divided by 100. For example, 0x32 gives 0.5.
@@ -99,17 +99,17 @@ namespace BELROVEL.AVL11.Protocols
         {
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] _tagIDList = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
-                for (int i = 0; i < _tagIDList.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string item = _tagIDList[i];
+                    string item = records[i];
                     if (item.Length == 16)
                     {
                         TAG tag = Clone();
                         tag.IsLowVoltage = item.Substring(0, 2) == "80";
                         tag.SN = item.Substring(2, 8);
-                        tag.Temperature = Convert.ToDecimal(-1000);
+                        tag.Temperature = -1000;
 
                         string tmpString = Convert.ToString(Convert.ToInt32(item.Substring(10, 4), 16), 2).PadLeft(16, '0');
                         //正负号
@@ -118,7 +118,7 @@ namespace BELROVEL.AVL11.Protocols
                             tag.Temperature = Convert.ToDecimal(Convert.ToInt32(tmpString.Substring(2, tmpString.Length - 2).PadLeft(16, '0'), 2)) / 100;
                             if (tmpString.Substring(1, 1) == "1")
                             {
-                                tag.Temperature = tag.Temperature * Convert.ToDecimal(-1);
+                                tag.Temperature = tag.Temperature * -1;
                             }
                         }
                         tag.Humidity = Convert.ToDecimal(Convert.ToInt32(item.Substring(14, 2), 16)) / 100;
