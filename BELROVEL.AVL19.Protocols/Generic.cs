@@ -1,4 +1,4 @@
-      using System;
+using System;
 
 
 namespace BELROVEL.AVL19.Protocols
@@ -284,9 +284,9 @@ namespace BELROVEL.AVL19.Protocols
                     value.WE = !Convert.ToBoolean(int.Parse(courseFlagsString.Substring(6, 1))) ? "E" : "W";
                     // Bit 0x01 is the ninth bit of the heading. It adds 256 so that the range can
                     // reach past 255 up to 360.
-                    Int32 NoneBit = Convert.ToInt32(courseFlagsString.Substring(7, 1)) * 256;
+                    Int32 NinthBit = Convert.ToInt32(courseFlagsString.Substring(7, 1)) * 256;
                     // For example, flag byte 0x01 and second byte 0x68 give 104 + 256 = 360.
-                    value.Direction = System.Convert.ToInt32(BitConverter.ToString(courseFlagsBytes, 1, 1), 16) + NoneBit;
+                    value.Direction = System.Convert.ToInt32(BitConverter.ToString(courseFlagsBytes, 1, 1), 16) + NinthBit;
 
                     // This must run after NS and WE are set. South and west make the coordinate
                     // negative.
@@ -321,11 +321,9 @@ namespace BELROVEL.AVL19.Protocols
 
 
                    //终端信息
-                    Byte[] terminalInfoBytes = new Byte[1];
-                    Array.Copy(data, Index + 3, terminalInfoBytes, 0, 1);
                     // Bit 7 becomes VCS and bit 6 becomes isEndPack. Without an alarm section,
                     // isEndPack keeps its constructor default of 1.
-                    String terminalInfoString= Convert.ToString(terminalInfoBytes[0], 2).PadLeft(8, '0');
+                    String terminalInfoString= Convert.ToString(data[Index + 3], 2).PadLeft(8, '0');
 
                     value.VCS = terminalInfoString.Substring(0, 1);
                     value.isEndPack =System.Convert.ToInt32(terminalInfoString.Substring(1, 1));
@@ -334,10 +332,10 @@ namespace BELROVEL.AVL19.Protocols
                     // The 16-bit field is left-padded to 16 binary characters. The top 4 bits are
                     // then dropped, so Status is always 12 characters long.
                     string Status = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, Index + 4, 2).Replace("-", ""), 16), 2);
-                    int Sum = Status.Length;
-                    string SumStr = "";
-                    for (var i = 0; i < 16 - Sum; i++) { SumStr = SumStr + "0"; }
-                    Status = SumStr + Status;
+                    int StatusDigits = Status.Length;
+                    string Zeros = "";
+                    for (var i = 0; i < 16 - StatusDigits; i++) { Zeros = Zeros + "0"; }
+                    Status = Zeros + Status;
                     value.Status = Status.Substring(4);
 
 
@@ -356,14 +354,14 @@ namespace BELROVEL.AVL19.Protocols
                         // Only the low 6 bits of the first byte are used as the high part of the
                         // value. The top two bits are cleared first; bit 6 is the sign.
                         String tempString = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, Index + 16, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');//温度正负数处理
-                        int tempWhole = System.Convert.ToInt32(tempString.Substring(1, 1));
+                        int tempSign = System.Convert.ToInt32(tempString.Substring(1, 1));
                         tempString = "00" + tempString.Substring(2);
                         // The high part is written in hex without padding and placed in front of
                         // the two hex digits of the next byte. This equals high × 256 + low. For
                         // example, 0x09 0x2C gives "92C" = 2348, which is 23.48. Any parse failure
                         // sets the temperature to 0.
                         value.Temperature = Convert.ToDecimal(System.Convert.ToDouble(Convert.ToInt32(System.Convert.ToString(Convert.ToInt32(tempString, 2), 16) + BitConverter.ToString(data, Index + 17, 1), 16)) / 100);
-                        if (tempWhole == 1) value.Temperature = value.Temperature * -1;
+                        if (tempSign == 1) value.Temperature = value.Temperature * -1;
                     }
                     catch (Exception) { value.Temperature = 0; }
 
@@ -387,8 +385,8 @@ namespace BELROVEL.AVL19.Protocols
 
                 #region 六.电子封条数据
                 Index = Index + PhotoLength + 2;
-                Int32 EAPLength = data[Index] * 256 + data[Index + 1];
-                if (EAPLength > 0)
+                Int32 SealLength = data[Index] * 256 + data[Index + 1];
+                if (SealLength > 0)
                 {
 
                 }
@@ -396,9 +394,9 @@ namespace BELROVEL.AVL19.Protocols
 
 
                 #region 七.电子锁数据
-                Index = Index + EAPLength + 2;
-                Int32 EELength = data[Index] * 256 + data[Index + 1];
-                if (EELength > 0)
+                Index = Index + SealLength + 2;
+                Int32 LockLength = data[Index] * 256 + data[Index + 1];
+                if (LockLength > 0)
                 {
 
 
@@ -407,22 +405,22 @@ namespace BELROVEL.AVL19.Protocols
 
 
                 #region 八.温度数据
-                Index = Index + EELength + 2;
-                Int32 BYTLength = data[Index] * 256 + data[Index + 1];
-                if (BYTLength > 0)
+                Index = Index + LockLength + 2;
+                Int32 TemperatureLength = data[Index] * 256 + data[Index + 1];
+                if (TemperatureLength > 0)
                 {
                 }
                 #endregion
 
 
                 #region 九.卡号数据   FE 38 00 0F A1 87 00 47 0D 00020001DA0159350B01001A05DE420101007D000100040024 FC E7
-                Index = Index + BYTLength + 2;
-                Int32 IDTLength = data[Index] * 256 + data[Index + 1];
-                if (IDTLength > 0)
+                Index = Index + TemperatureLength + 2;
+                Int32 CardLength = data[Index] * 256 + data[Index + 1];
+                if (CardLength > 0)
                 {
                     // The copy keeps the 2-byte length field, so sub-parsers read their counts
                     // starting at offset 2.
-                    Byte[] cardBytes = new Byte[IDTLength + 2];
+                    Byte[] cardBytes = new Byte[CardLength + 2];
                     Array.Copy(data, Index, cardBytes, 0, cardBytes.Length);
 
 
@@ -441,7 +439,7 @@ namespace BELROVEL.AVL19.Protocols
                             // bytes, which make 12 hex digits, and the leading pad digit is
                             // removed.
                             Int32 byteLength = perByteLength % 2 > 0 ? perByteLength / 2 + 1 : perByteLength / 2;
-                            String upTag = "";
+                            String allTag = "";
                             String onTag = "";
                             String outTag = "";
                             for (int k = 0; k < totalCount; k++)
@@ -449,7 +447,7 @@ namespace BELROVEL.AVL19.Protocols
                                 // Substring removes the leading pad digits so that exactly
                                 // perByteLength digits remain.
                                 var tempTag = BitConverter.ToString(cardBytes, 5 + byteLength * k, byteLength).Replace("-", "").Substring(byteLength * 2 - perByteLength);
-                                upTag = upTag + tempTag + ",";
+                                allTag = allTag + tempTag + ",";
                                 if (k < upCount)
                                 {
                                     onTag = onTag + tempTag + ",";
@@ -462,7 +460,7 @@ namespace BELROVEL.AVL19.Protocols
                             // Every ID appears in TagIDList. The On and Out lists split the same
                             // IDs by position. A failure here leaves all three lists unset but
                             // keeps the rest of the packet.
-                            value.TagIDList = upTag.Trim(',');
+                            value.TagIDList = allTag.Trim(',');
                             value.TagIDList_On = onTag.Trim(',');
                             value.TagIDList_Out = outTag.Trim(',');
                         }
@@ -477,7 +475,7 @@ namespace BELROVEL.AVL19.Protocols
 
                 #region 十.智慧物流行为数据
 
-                Index = Index + IDTLength + 2;
+                Index = Index + CardLength + 2;
                 Int32 BehaviorLength = data[Index] * 256 + data[Index + 1];
                 if (BehaviorLength > 0)
                 {
@@ -514,13 +512,13 @@ namespace BELROVEL.AVL19.Protocols
 
                 #region 十四.TAG06
                 Index = Index + ReservedLength3 + 2;
-                Int32 TGSLength = data[Index] * 256 + data[Index + 1];
-                if (TGSLength > 0)
+                Int32 Tag06Length = data[Index] * 256 + data[Index + 1];
+                if (Tag06Length > 0)
                 {
                     // The whole TAG06 section, including its length bytes, is passed on.
-                    Byte[] tgsByte = new Byte[TGSLength + 2];
-                    Array.Copy(data, Index, tgsByte, 0, tgsByte.Length);
-                    value.Tag06List = GetTAG06List(tgsByte);
+                    Byte[] tag06Bytes = new Byte[Tag06Length + 2];
+                    Array.Copy(data, Index, tag06Bytes, 0, tag06Bytes.Length);
+                    value.Tag06List = GetTAG06List(tag06Bytes);
                 }
                 #endregion
 

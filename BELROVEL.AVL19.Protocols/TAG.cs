@@ -94,15 +94,15 @@ namespace BELROVEL.AVL19.Protocols
                         t.VBV = Convert.ToDecimal(Convert.ToInt32(t06.Substring(10, 4), 16)) / 1000;
 
                         t.Temperature = -1000;
-                        string T = Convert.ToString(Convert.ToInt32(t06.Substring(14, 4), 16), 2).PadLeft(16, '0');
+                        string temperatureBits = Convert.ToString(Convert.ToInt32(t06.Substring(14, 4), 16), 2).PadLeft(16, '0');
 
-                        if (T.Substring(0, 1) == "0")
+                        if (temperatureBits.Substring(0, 1) == "0")
                         {
                             // Bit 15 set means the whole reading is invalid and Temperature stays
                             // -1000. Otherwise bit 14 is the sign and the low 14 bits are tenths
                             // of a degree, e.g. "40FA" gives -25.0.
-                            t.Temperature = Convert.ToDecimal(Convert.ToInt32(T.Substring(2, T.Length - 2).PadLeft(16, '0'), 2)) / 10;
-                            if (T.Substring(1, 1) == "1") t.Temperature = t.Temperature * -1;
+                            t.Temperature = Convert.ToDecimal(Convert.ToInt32(temperatureBits.Substring(2, temperatureBits.Length - 2).PadLeft(16, '0'), 2)) / 10;
+                            if (temperatureBits.Substring(1, 1) == "1") t.Temperature = t.Temperature * -1;
                         }
 
                         // One hex byte divided by 100, e.g. "32" gives 0.5.
