@@ -128,7 +128,7 @@ namespace BELROVEL.LoRa.Protocols
 
                 int offset = 26;
                 // Section lengths are two bytes, big-endian: bytes 00 08 give 8.
-                int lbsLen = (int)data[offset] * 256 + (int)data[offset + 1];
+                int lbsLen = data[offset] * 256 + data[offset + 1];
                 if (lbsLen > 0)
                 {
                     // Only the first four bytes of the location section are kept, whatever its
@@ -139,18 +139,14 @@ namespace BELROVEL.LoRa.Protocols
                 // Skips the location body plus its two length bytes, so the next length is read
                 // right after it. A wrong length throws off every later field.
                 offset += lbsLen + 2;
-                int gpsLen = (int)data[offset] * 256 + (int)data[offset + 1];
-                if (gpsLen > 0)
+                int alarmLen = data[offset] * 256 + data[offset + 1];
+                if (alarmLen > 0)
                 {
                     // With an empty section, Alram keeps the constructor default "AA" and the
                     // voltages stay -1000.
                     result.Alram = BitConverter.ToString(data, offset + 2, 1).Replace("-", "");
-                    byte[] gpsFix = new byte[1];
-                    Array.Copy(data, offset + 3, gpsFix, 0, 1);
-                    // bits is computed and not read.
-                    string bits = Convert.ToString(gpsFix[0], 2).PadLeft(8, '0');
 
-                    result.GSMCSQ = (int)data[offset + 4];
+                    result.GSMCSQ = data[offset + 4];
                     // GSMStatus is the status byte as an eight-character binary string, for
                     // example 0x05 gives "00000101".
                     result.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, offset + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
@@ -159,8 +155,8 @@ namespace BELROVEL.LoRa.Protocols
                     result.VCV = Convert.ToDecimal((double)Convert.ToInt32(BitConverter.ToString(data, offset + 8, 2).Replace("-", ""), 16) / 100);
                 }
 
-                offset += gpsLen + 2;
-                int tagLen = (int)data[offset] * 256 + (int)data[offset + 1];
+                offset += alarmLen + 2;
+                int tagLen = data[offset] * 256 + data[offset + 1];
                 if (tagLen > 0)
                 {
                     // The copy keeps the two length bytes, so inside tags the type byte is at

@@ -63,28 +63,28 @@ namespace BELROVEL.LoRa.Protocols
         {
             if (!string.IsNullOrEmpty(tagIDList))
             {
-                string[] tags = tagIDList.Split(',');
+                string[] records = tagIDList.Split(',');
                 List<TAG> list = new List<TAG>();
-                for (int i = 0; i < tags.Length; i++)
+                for (int i = 0; i < records.Length; i++)
                 {
-                    string tag = tags[i];
-                    if (tag.Length >= 20)
+                    string record = records[i];
+                    if (record.Length >= 20)
                     {
                         // The clone copies this instance's field values, so it starts from this
                         // object's state before the fields below are set.
                         TAG Tag = this.Clone();
-                        Tag.SN = tag.Substring(0, 8);
+                        Tag.SN = record.Substring(0, 8);
 
                         // Only a status byte of exactly 0x80 sets the low-voltage flag; every
                         // other value clears it.
-                        Tag.IsLowVoltage = tag.Substring(8, 2) == "80";
+                        Tag.IsLowVoltage = record.Substring(8, 2) == "80";
 
                         // Millivolts: hex 0E10 (3600) gives 3.600.
-                        Tag.VBV = Convert.ToDecimal(Convert.ToInt32(tag.Substring(10, 4), 16)) / 1000;
+                        Tag.VBV = Convert.ToDecimal(Convert.ToInt32(record.Substring(10, 4), 16)) / 1000;
                         
                         Tag.Temperature = -1000;
 
-                        var bit = Convert.ToString(Convert.ToInt32(tag.Substring(14, 4), 16), 2).PadLeft(16, '0');
+                        var bit = Convert.ToString(Convert.ToInt32(record.Substring(14, 4), 16), 2).PadLeft(16, '0');
                         // Bit 15 set means the temperature is invalid and it stays -1000. Bit 14
                         // is the sign, and the low 14 bits are tenths of a degree: 0x40FA gives
                         // -25.0.
@@ -97,26 +97,26 @@ namespace BELROVEL.LoRa.Protocols
 
                         // The humidity byte is a percentage stored as a fraction: 0x32 (50) gives
                         // 0.50. Values over 100 are replaced by -1000.
-                        Tag.Humidity = Convert.ToDecimal(Convert.ToInt32(tag.Substring(18, 2), 16)) / 100;
+                        Tag.Humidity = Convert.ToDecimal(Convert.ToInt32(record.Substring(18, 2), 16)) / 100;
                         if (Tag.Humidity < 0 || Tag.Humidity > 1)
                             Tag.Humidity = -1000;
 
                         Tag.RSSI = -1000;
-                        if (tag.Length >= 22)
+                        if (record.Length >= 22)
                         {
                             // The byte is the magnitude of the signal strength, so 0x4B gives -75.
-                            Tag.RSSI = (int)Convert.ToInt32(tag.Substring(20, 2), 16) * -1;
+                            Tag.RSSI = Convert.ToInt32(record.Substring(20, 2), 16) * -1;
                         }
 
                         // The time is kept as text and is not checked as a date.
-                        if (tag.Length >= 34)
+                        if (record.Length >= 34)
                         {
-                            var year = Convert.ToInt32(tag.Substring(22, 2), 16).ToString("d2");
-                            var month = Convert.ToInt32(tag.Substring(24, 2), 16).ToString("d2");
-                            var day = Convert.ToInt32(tag.Substring(26, 2), 16).ToString("d2");
-                            var hour = Convert.ToInt32(tag.Substring(28, 2), 16).ToString("d2");
-                            var min = Convert.ToInt32(tag.Substring(30, 2), 16).ToString("d2");
-                            var second = Convert.ToInt32(tag.Substring(32, 2), 16).ToString("d2");
+                            var year = Convert.ToInt32(record.Substring(22, 2), 16).ToString("d2");
+                            var month = Convert.ToInt32(record.Substring(24, 2), 16).ToString("d2");
+                            var day = Convert.ToInt32(record.Substring(26, 2), 16).ToString("d2");
+                            var hour = Convert.ToInt32(record.Substring(28, 2), 16).ToString("d2");
+                            var min = Convert.ToInt32(record.Substring(30, 2), 16).ToString("d2");
+                            var second = Convert.ToInt32(record.Substring(32, 2), 16).ToString("d2");
                             try
                             {
                                 Tag.RTC = "20" + year + "/" + month + "/" + day + " " + hour + ":" + min + ":" + second;
