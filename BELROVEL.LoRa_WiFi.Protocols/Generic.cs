@@ -55,47 +55,43 @@ namespace BELROVEL.LoRa_WiFi.Protocols
                 generic.HardwareType = BitConverter.ToString(data, 6, 2).Replace("-", "");
                 generic.FirmwareVersion = Convert.ToInt32(BitConverter.ToString(data, 8, 1), 16).ToString("d2") + "." + Convert.ToInt32(BitConverter.ToString(data, 9, 1), 16).ToString("d2") + "." + Convert.ToInt32(BitConverter.ToString(data, 10, 1), 16).ToString("d2") + "." + Convert.ToInt32(BitConverter.ToString(data, 11, 1), 16).ToString("d2");
 
-                string year1 = Convert.ToInt32(BitConverter.ToString(data, 20, 1), 16).ToString("d2");
-                string year2 = Convert.ToInt32(BitConverter.ToString(data, 21, 1), 16).ToString("d2");
-                string month = Convert.ToInt32(BitConverter.ToString(data, 22, 1), 16).ToString("d2");
-                string day = Convert.ToInt32(BitConverter.ToString(data, 23, 1), 16).ToString("d2");
-                string hour = Convert.ToInt32(BitConverter.ToString(data, 24, 1), 16).ToString("d2");
-                string minute = Convert.ToInt32(BitConverter.ToString(data, 25, 1), 16).ToString("d2");
-                // Byte 20 is the century part and byte 21 the year within it, so 0x14,0x18 becomes
-                // "20"+"20"+"24". With only five fields and the format "yyyyMMddHHmmss", the
-                // string is two digits short of the pattern.
-                generic.RTC = DateTime.ParseExact("20" + year1 + year2 + month + day + hour + minute, "yyyyMMddHHmmss", null);
+                string year = Convert.ToInt32(BitConverter.ToString(data, 20, 1), 16).ToString("d2");
+                string month = Convert.ToInt32(BitConverter.ToString(data, 21, 1), 16).ToString("d2");
+                string day = Convert.ToInt32(BitConverter.ToString(data, 22, 1), 16).ToString("d2");
+                string hour = Convert.ToInt32(BitConverter.ToString(data, 23, 1), 16).ToString("d2");
+                string minute = Convert.ToInt32(BitConverter.ToString(data, 24, 1), 16).ToString("d2");
+                string second = Convert.ToInt32(BitConverter.ToString(data, 25, 1), 16).ToString("d2");
+                // The year byte holds the last two digits of the year, so "20" is prefixed: 0x18
+                // gives 2024.
+                generic.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
 
-                int IPPort_Length = 26;
+                int IPPort_Index = 26;
                 // Length-prefixed blocks follow this point. Each one starts with a big-endian
                 // two-byte length, and the next block begins at offset + length + 2.
-                int IPPort_Value = data[IPPort_Length] * 256 + data[IPPort_Length + 1];
+                int IPPort_Length = data[IPPort_Index] * 256 + data[IPPort_Index + 1];
 
                 // The alarm block is located by skipping over the IP/port block.
-                int AlramLength = IPPort_Length + IPPort_Value + 2;
-                int AlramValue = data[AlramLength] * 256 + data[AlramLength + 1];
+                int AlarmIndex = IPPort_Index + IPPort_Length + 2;
+                int AlarmLength = data[AlarmIndex] * 256 + data[AlarmIndex + 1];
 
-                if (AlramValue > 0)
+                if (AlarmLength > 0)
                 {
-                    generic.Alram = BitConverter.ToString(data, AlramLength + 2, 1).Replace("-", "");
-                    byte[] temp = new byte[1];
-                    Array.Copy(data, AlramLength + 3, temp, 0, 1);
-                    string Binary = Convert.ToString(temp[0], 2).PadLeft(8, '0');
-                    generic.TerminalInfo = Binary;
+                    generic.Alram = BitConverter.ToString(data, AlarmIndex + 2, 1).Replace("-", "");
+                    generic.TerminalInfo = Convert.ToString(data[AlarmIndex + 3], 2).PadLeft(8, '0');
                     // Voltages are big-endian unsigned 16-bit values in hundredths, so 0x04B0 =
                     // 1200 gives 12.00. The first two bytes of the alarm body after the terminal
                     // byte are skipped.
-                    generic.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, AlramLength + 6, 2).Replace("-", ""), 16)) / 100);
-                    generic.VCV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, AlramLength + 8, 2).Replace("-", ""), 16)) / 100);
+                    generic.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, AlarmIndex + 6, 2).Replace("-", ""), 16)) / 100);
+                    generic.VCV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, AlarmIndex + 8, 2).Replace("-", ""), 16)) / 100);
                 }
-                int SensorListLength = AlramLength + AlramValue + 2;
-                int SensorListValue = data[SensorListLength] * 256 + data[SensorListLength + 1];
-                if (SensorListValue > 0)
+                int SensorListIndex = AlarmIndex + AlarmLength + 2;
+                int SensorListLength = data[SensorListIndex] * 256 + data[SensorListIndex + 1];
+                if (SensorListLength > 0)
                 {
                     // The copy keeps the two length bytes, so temp[2] is the first byte of the
                     // body.
-                    byte[] temp = new byte[SensorListValue + 2];
-                    Array.Copy(data, SensorListLength, temp, 0, temp.Length);
+                    byte[] temp = new byte[SensorListLength + 2];
+                    Array.Copy(data, SensorListIndex, temp, 0, temp.Length);
 
                     // The ID list is parsed only when the body type byte is 0x01.
                     if (Convert.ToInt32(BitConverter.ToString(temp, 2, 1), 16) == 0x01)

@@ -70,15 +70,15 @@ namespace BELROVEL.LoRa_WiFi.Protocols
                         // copied instead of failing the whole list.
                         if (sensorID.Length >= 34)
                         {
-                            string year1 = Convert.ToInt32(sensorID.Substring(22, 2), 16).ToString("d2");
-                            string year2 = Convert.ToInt32(sensorID.Substring(24, 2), 16).ToString("d2");
-                            string month = Convert.ToInt32(sensorID.Substring(26, 2), 16).ToString("d2");
-                            string day = Convert.ToInt32(sensorID.Substring(28, 2), 16).ToString("d2");
-                            string hour = Convert.ToInt32(sensorID.Substring(30, 2), 16).ToString("d2");
-                            string minute = Convert.ToInt32(sensorID.Substring(32, 2), 16).ToString("d2");
+                            string year = Convert.ToInt32(sensorID.Substring(22, 2), 16).ToString("d2");
+                            string month = Convert.ToInt32(sensorID.Substring(24, 2), 16).ToString("d2");
+                            string day = Convert.ToInt32(sensorID.Substring(26, 2), 16).ToString("d2");
+                            string hour = Convert.ToInt32(sensorID.Substring(28, 2), 16).ToString("d2");
+                            string minute = Convert.ToInt32(sensorID.Substring(30, 2), 16).ToString("d2");
+                            string second = Convert.ToInt32(sensorID.Substring(32, 2), 16).ToString("d2");
                             try
                             {
-                                item.RTC = DateTime.ParseExact("20" + year1 + year2 + month + day + hour + minute, "yyyyMMddHHmmss", null);
+                                item.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                             }
                             catch (Exception)
                             {
