@@ -98,7 +98,7 @@ namespace BELROVEL.RD05.Protocols
 						string tmpval = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, 12, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 						if (Convert.ToInt32(tmpval.Substring(0, 1)) == 0)
 						{
-							int val = Convert.ToInt32(tmpval.Substring(1, 1));
+							int sign = Convert.ToInt32(tmpval.Substring(1, 1));
 							tmpval = "00" + tmpval.Substring(2);
 							// The high bit of this byte must be 0 or Temperature stays -1000. Bit
 							// 6 is the sign, and the low six bits are the high part of the
@@ -106,11 +106,11 @@ namespace BELROVEL.RD05.Protocols
 							// 0x2C gives sign 1 and hex "1"+"2C" = 0x12C = 300, which is 30.0 here
 							// and becomes -30.0.
 							ret.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString((Convert.ToInt32(tmpval, 2)), 16) + BitConverter.ToString(data, 13, 1), 16)) / 10.0);
-							if (val == 1)
+							if (sign == 1)
 								ret.Temperature = ret.Temperature * -1;
 						}
 					}
-					catch (Exception err) { }
+					catch (Exception) { }
 					ret.Humidity = -1000;
 					// RSSI is read only from packets longer than 16 bytes; shorter ones keep
 					// -1000.
@@ -128,16 +128,16 @@ namespace BELROVEL.RD05.Protocols
 						string tmpval = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, 9, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 						if (Convert.ToInt32(tmpval.Substring(0, 1)) == 0)
 						{
-							int val = Convert.ToInt32(tmpval.Substring(1, 1));
+							int sign = Convert.ToInt32(tmpval.Substring(1, 1));
 							tmpval = "00" + tmpval.Substring(2);
 							// This uses the same sign and magnitude layout as the 7F packet, but
 							// the value is divided by 100. For example, 0x12C = 300 gives 3.00.
 							ret.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString((Convert.ToInt32(tmpval, 2)), 16) + BitConverter.ToString(data, 10, 1), 16)) / 100.0);
-							if (val == 1)
+							if (sign == 1)
 								ret.Temperature = ret.Temperature * -1;
 						}
 					}
-					catch (Exception err) { }
+					catch (Exception) { }
 					// The raw byte is divided by 100, so 55 gives 0.55. Any value above 1 is
 					// treated as not measured.
 					ret.Humidity = Convert.ToDecimal(data[11] / 100.0);
@@ -155,14 +155,14 @@ namespace BELROVEL.RD05.Protocols
 						string tmpval = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, 9, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 						if (Convert.ToInt32(tmpval.Substring(0, 1)) == 0)
 						{
-							int val = Convert.ToInt32(tmpval.Substring(1, 1));
+							int sign = Convert.ToInt32(tmpval.Substring(1, 1));
 							tmpval = "00" + tmpval.Substring(2);
 							ret.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString((Convert.ToInt32(tmpval, 2)), 16) + BitConverter.ToString(data, 10, 1), 16)) / 10.0);
-							if (val == 1)
+							if (sign == 1)
 								ret.Temperature = ret.Temperature * -1;
 						}
 					}
-					catch (Exception err) { }
+					catch (Exception) { }
 					ret.Humidity = -1000;
 					// A single byte is offset by 150 and then divided by 100. For example, 0xC8 =
 					// 200 gives (200+150)/100 = 3.5.
@@ -208,14 +208,14 @@ namespace BELROVEL.RD05.Protocols
 						string tmpval = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, 12, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 						if (Convert.ToInt32(tmpval.Substring(0, 1)) == 0)
 						{
-							int val = Convert.ToInt32(tmpval.Substring(1, 1));
+							int sign = Convert.ToInt32(tmpval.Substring(1, 1));
 							tmpval = "00" + tmpval.Substring(2);
 							ret.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString((Convert.ToInt32(tmpval, 2)), 16) + BitConverter.ToString(data, 13, 1), 16)) / 10.0);
-							if (val == 1)
+							if (sign == 1)
 								ret.Temperature = ret.Temperature * -1;
 						}
 					}
-					catch (Exception err) { }
+					catch (Exception) { }
 					ret.Humidity = Convert.ToDecimal(data[14] / 100.0);
 					// A raw byte of 255 marks a humidity that is not present.
 					if (ret.Humidity < 0 || Convert.ToDouble(ret.Humidity * 100) == 255)
@@ -229,7 +229,7 @@ namespace BELROVEL.RD05.Protocols
 				ret.Length = data.Length;
 				return ret;
 			}
-			catch (Exception e) { }
+			catch (Exception) { }
 			return null;
 		}
 	}
