@@ -151,11 +151,6 @@ namespace BELROVEL.TT11.Protocols
                 if (alarmLen > 0)
                 {
                     result.Alram = BitConverter.ToString(data, alarmIndex + 2, 1).Replace("-", string.Empty);
-                    var tmpData = new byte[1];
-
-                    Array.Copy(data, alarmIndex + 3, tmpData, 0, 1);
-                    Convert.ToString(tmpData[0], 2).PadLeft(8, '0');
-
                     // GSM環境參數
                     result.GSMCSQ = data[alarmIndex + 4];
 
@@ -177,7 +172,7 @@ namespace BELROVEL.TT11.Protocols
 
                         if (Convert.ToInt32(tmpTemp.Substring(0, 1)) == 0)
                         {
-                            var isFu = Convert.ToInt32(tmpTemp.Substring(1, 1));
+                            var isNegative = Convert.ToInt32(tmpTemp.Substring(1, 1));
 
                             tmpTemp = "00" + tmpTemp.Substring(2);
 
@@ -185,7 +180,7 @@ namespace BELROVEL.TT11.Protocols
                             result.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(tmpTemp, 2), 16) + BitConverter.ToString(data, alarmIndex + 9, 1), 16)) / 100);
 
                             //是否為負
-                            if (isFu == 1)
+                            if (isNegative == 1)
                             {
                                 result.Temperature = result.Temperature * -1;
                             }
