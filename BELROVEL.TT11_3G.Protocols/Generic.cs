@@ -112,25 +112,18 @@ namespace BELROVEL.TT11_3G.Protocols
                           */
                 try
                 {
-                    int y = Convert.ToInt32(BitConverter.ToString(data, 20, 1), 16);
-                    string year = y.ToString("d2");
-                    int m = Convert.ToInt32(BitConverter.ToString(data, 21, 1), 16);
-                    string month = m.ToString("d2");
-                    int d = Convert.ToInt32(BitConverter.ToString(data, 22, 1), 16);
-                    string day = d.ToString("d2");
-                    int h = Convert.ToInt32(BitConverter.ToString(data, 23, 1), 16);
-                    string hour = h.ToString("d2");
-                    int mm = Convert.ToInt32(BitConverter.ToString(data, 24, 1), 16);
-                    string minute = mm.ToString("d2");
-                    int s = Convert.ToInt32(BitConverter.ToString(data, 25, 1), 16);
-                    string second = s.ToString("d2");
+                    string year = Convert.ToInt32(BitConverter.ToString(data, 20, 1), 16).ToString("d2");
+                    string month = Convert.ToInt32(BitConverter.ToString(data, 21, 1), 16).ToString("d2");
+                    string day = Convert.ToInt32(BitConverter.ToString(data, 22, 1), 16).ToString("d2");
+                    string hour = Convert.ToInt32(BitConverter.ToString(data, 23, 1), 16).ToString("d2");
+                    string minute = Convert.ToInt32(BitConverter.ToString(data, 24, 1), 16).ToString("d2");
+                    string second = Convert.ToInt32(BitConverter.ToString(data, 25, 1), 16).ToString("d2");
                     // The year byte is a two-digit year within 2000-2099, so 20 gives 2020. An
                     // impossible date makes ParseExact throw, and RTC keeps 1970-01-01.
                     generic.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    ;
                 }
 
                 // The GPS block starts right after the 6 clock bytes at 20..25, so the byte the
@@ -145,23 +138,16 @@ namespace BELROVEL.TT11_3G.Protocols
                     generic.GPSStatus = BitConverter.ToString(data, nStartIndex + 2, 1).Replace("-", "");
                     try
                     {
-                        int y = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 3, 1), 16);
-                        string year = y.ToString("d2");
-                        int m = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 4, 1), 16);
-                        string month = m.ToString("d2");
-                        int d = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 5, 1), 16);
-                        string day = d.ToString("d2");
-                        int h = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 6, 1), 16);
-                        string hour = h.ToString("d2");
-                        int mm = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 7, 1), 16);
-                        string minute = mm.ToString("d2");
-                        int s = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 8, 1), 16);
-                        string second = s.ToString("d2");
+                        string year = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 3, 1), 16).ToString("d2");
+                        string month = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 4, 1), 16).ToString("d2");
+                        string day = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 5, 1), 16).ToString("d2");
+                        string hour = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 6, 1), 16).ToString("d2");
+                        string minute = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 7, 1), 16).ToString("d2");
+                        string second = Convert.ToInt32(BitConverter.ToString(data, nStartIndex + 8, 1), 16).ToString("d2");
                         generic.GPSTime = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
-                        ;
                     }
 
                     // The raw value is in 1/100000 minute. For example 0x0C6D8E80 = 208506496
@@ -263,13 +249,10 @@ namespace BELROVEL.TT11_3G.Protocols
                     // The alarm code stays as two hex characters, e.g. "0A", matching the table
                     // above. The "AA" default means no terminal block was received.
                     generic.Alram = BitConverter.ToString(data, nTerStartIndex + 2, 1).Replace("-", "");
-                    byte[] TIData = new Byte[1];
-                    Array.Copy(data, nTerStartIndex + 3, TIData, 0, 1);
                     // TerminalInfo is the TI byte as 8 binary digits, with index 0 being BIT7.
-                    string binData = Convert.ToString(TIData[0], 2).PadLeft(8, '0');
-                    generic.TerminalInfo = binData;
+                    generic.TerminalInfo = Convert.ToString(data[nTerStartIndex + 3], 2).PadLeft(8, '0');
                     // CSQ is the raw value: 0-31, or 99 when unknown.
-                    generic.GSMCSQ = Convert.ToInt32(data[nTerStartIndex + 4]);
+                    generic.GSMCSQ = data[nTerStartIndex + 4];
                     generic.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, nTerStartIndex + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                     // Voltage is sent in hundredths, so 0x0172 = 370 gives 3.70.
                     generic.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, nTerStartIndex + 6, 2).Replace("-", ""), 16)) / 100);
@@ -282,22 +265,21 @@ namespace BELROVEL.TT11_3G.Protocols
                         string temp = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, nTerStartIndex + 8, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                         if (Convert.ToInt32(temp.Substring(0, 1)) == 0)
                         {
-                            int bELOW = Convert.ToInt32(temp.Substring(1, 1));
+                            int isNegative = Convert.ToInt32(temp.Substring(1, 1));
                             temp = "00" + temp.Substring(2);
                             // The high part is rebuilt as hex text and joined with the next byte
                             // as two hex digits. For example a high part of 0x09 with next byte
                             // 0xC4 gives 0x9C4 = 2500, which is 25.00. This relies on the next
                             // byte always printing as two digits.
                             generic.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temp, 2), 16) + BitConverter.ToString(data, nTerStartIndex + 9, 1), 16)) / 100);
-                            if (bELOW == 1)
+                            if (isNegative == 1)
                             {
                                 generic.Temperature = generic.Temperature * -1;
                             }
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
-                        ;
                     }
                     // The humidity byte is divided by 100, so 0x32 = 50 gives 0.50.
                     generic.Humidity = Convert.ToDecimal(data[nTerStartIndex + 10] / 100d);
@@ -308,9 +290,8 @@ namespace BELROVEL.TT11_3G.Protocols
                 generic.Serial = Convert.ToInt32(BitConverter.ToString(data, data.Length - 6, 2).Replace("-", ""), 16).ToString();
                 return generic;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                ;
             }
             return null;
         }
