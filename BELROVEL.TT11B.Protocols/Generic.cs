@@ -125,16 +125,16 @@ namespace BELROVEL.TT11B.Protocols
 
 
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
 
 
                 // From here on the packet is a chain of blocks, each starting with a 2-byte
                 // big-endian length; a zero length skips the block's fields and leaves their
                 // defaults.
                 int index = 26;
-                int size = data[index] * 256 + data[index + 1];
+                int gpsLength = data[index] * 256 + data[index + 1];
 
-                if (size > 0)
+                if (gpsLength > 0)
                 {
 
                     m.GPSStatus = BitConverter.ToString(data, index + 2, 1).Replace("-", "");
@@ -150,7 +150,7 @@ namespace BELROVEL.TT11B.Protocols
                         m.GPSTime = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
 
                     }
-                    catch (Exception ex) { }
+                    catch (Exception) { }
 
                     // Latitude and longitude are 4-byte big-endian unsigned values in units of
                     // 1/100000 minute; dividing by 100000 gives minutes and by 60 gives degrees,
@@ -161,14 +161,14 @@ namespace BELROVEL.TT11B.Protocols
                     // north, bit 1 set means west, so a clear bit 0 negates latitude and a set bit
                     // 1 negates longitude.
                     string StatusBin = Convert.ToString(data[index + 2], 2).PadLeft(8, '0');
-                    string issouth = !Convert.ToBoolean(int.Parse(StatusBin.Substring(7, 1))) ? "S" : "N";
-                    string iswest = !Convert.ToBoolean(int.Parse(StatusBin.Substring(6, 1))) ? "E" : "W";
+                    string NS = !Convert.ToBoolean(int.Parse(StatusBin.Substring(7, 1))) ? "S" : "N";
+                    string WE = !Convert.ToBoolean(int.Parse(StatusBin.Substring(6, 1))) ? "E" : "W";
 
-                    if (issouth.ToUpper() == "S")
+                    if (NS.ToUpper() == "S")
                     {
                         m.Lat = m.Lat * -1;
                     }
-                    if (iswest.ToUpper() != "E")
+                    if (WE.ToUpper() != "E")
                     {
                         m.Lng = m.Lng * -1;
                     }
@@ -178,7 +178,7 @@ namespace BELROVEL.TT11B.Protocols
 
                     m.Altitude = Convert.ToInt32(BitConverter.ToString(data, index + 19, 2).Replace("-", ""), 16);
                     m.Angle = Convert.ToInt32(BitConverter.ToString(data, index + 21, 2).Replace("-", ""), 16);
-                    m.Speed = Convert.ToDecimal((Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 23, 2).Replace("-", ""), 16)) / 10)); ;
+                    m.Speed = Convert.ToDecimal((Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 23, 2).Replace("-", ""), 16)) / 10));
                     m.SatelliteNumber = data[index + 25];
 
                 }
@@ -187,20 +187,20 @@ namespace BELROVEL.TT11B.Protocols
 
                 // The next block begins after this block's body and its 2 length bytes; a length
                 // that is wrong for the packet shifts every later field.
-                int index2 = index + size + 2;
-                int size2 = data[index2] * 256 + data[index2 + 1];
+                int cellIndex = index + gpsLength + 2;
+                int cellLength = data[cellIndex] * 256 + data[cellIndex + 1];
 
-                if (size2 > 0)
+                if (cellLength > 0)
                 {
 
-                    m.LACCI = BitConverter.ToString(data, index2 + 2, 4).Replace("-", "");
+                    m.LACCI = BitConverter.ToString(data, cellIndex + 2, 4).Replace("-", "");
 
                     // MCC and MNC are only present when the cell block is longer than the 4 LAC/CI
                     // bytes; otherwise the defaults 460 and 1 remain.
-                    if (size2 > 4)
+                    if (cellLength > 4)
                     {
-                        string mcc = BitConverter.ToString(data, index2 + 6, 2).Replace("-", "");
-                        string mnc = BitConverter.ToString(data, index2 + 8, 2).Replace("-", "");
+                        string mcc = BitConverter.ToString(data, cellIndex + 6, 2).Replace("-", "");
+                        string mnc = BitConverter.ToString(data, cellIndex + 8, 2).Replace("-", "");
                         // The MCC hex digits are read as decimal digits, so 0x0460 gives "0460"
                         // and the leading digit is dropped to give 460.
                         m.MCC = mcc.Length > 3 ? Convert.ToInt32(mcc.Substring(1)) : Convert.ToInt32(mcc);
@@ -222,22 +222,19 @@ namespace BELROVEL.TT11B.Protocols
 
 
 
-                int index3 = index2 + size2 + 2;
-                int size3 = data[index3] * 256 + data[index3 + 1];
+                int alarmIndex = cellIndex + cellLength + 2;
+                int alarmLength = data[alarmIndex] * 256 + data[alarmIndex + 1];
 
-                if (size3 > 0)
+                if (alarmLength > 0)
                 {
 
-                    m.Alram = BitConverter.ToString(data, index3 + 2, 1).Replace("-", "");
-                    byte[] terminalinfo = new byte[1];
-                    Array.Copy(data, index3 + 3, terminalinfo, 0, 1);
-                    string TerminalInfoBin = Convert.ToString(terminalinfo[0], 2).PadLeft(8, '0');
-                    m.TerminalInfo = TerminalInfoBin;
-                    m.GSMCSQ = data[index3 + 4];
+                    m.Alram = BitConverter.ToString(data, alarmIndex + 2, 1).Replace("-", "");
+                    m.TerminalInfo = Convert.ToString(data[alarmIndex + 3], 2).PadLeft(8, '0');
+                    m.GSMCSQ = data[alarmIndex + 4];
 
-                    m.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index3 + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                    m.GSMStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, alarmIndex + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                     // Battery voltage is sent in hundredths of a volt, e.g. 0x0172 = 370 -> 3.70.
-                    m.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index3 + 6, 2).Replace("-", ""), 16)) / 100);
+                    m.VBV = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, alarmIndex + 6, 2).Replace("-", ""), 16)) / 100);
 
                     // -1000 stays as the temperature when the top bit of the first temperature
                     // byte is set or the bytes cannot be parsed.
@@ -247,21 +244,21 @@ namespace BELROVEL.TT11B.Protocols
                         // In the first temperature byte, bit 7 must be clear, bit 6 is the sign,
                         // and bits 5..0 with the next byte form the value in hundredths of a
                         // degree, e.g. 0x49 0x2C -> negative, 0x092C = 2348 -> -23.48.
-                        string temp_str = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index3 + 8, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                        string temp_str = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, alarmIndex + 8, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
                         if (Convert.ToInt32(temp_str.Substring(0, 1)) == 0)
                         {
                             int is_negative = Convert.ToInt32(temp_str.Substring(1, 1));
                             temp_str = "00" + temp_str.Substring(2);
-                            m.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temp_str, 2), 16) + BitConverter.ToString(data, index3 + 9, 1), 16)) / 100);
+                            m.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temp_str, 2), 16) + BitConverter.ToString(data, alarmIndex + 9, 1), 16)) / 100);
                             if (is_negative == 1)
                             {
                                 m.Temperature = m.Temperature * -1;
                             }
                         }
                     }
-                    catch (Exception ex) { }
+                    catch (Exception) { }
                     // Humidity is one byte divided by 100, so 0x37 = 55 gives 0.55.
-                    m.Humidity = Convert.ToDecimal((data[index3 + 10] / 100d));
+                    m.Humidity = Convert.ToDecimal((data[alarmIndex + 10] / 100d));
                 }
                 // The serial number is the 2-byte big-endian value ending 4 bytes before the end
                 // of the packet.
@@ -269,7 +266,7 @@ namespace BELROVEL.TT11B.Protocols
 
                 return m;
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
             // Any failure outside the guarded date and temperature reads, including a packet too
             // short for an offset, returns null instead of a partial record.
             return null;
