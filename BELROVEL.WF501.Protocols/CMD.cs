@@ -137,23 +137,23 @@ namespace BELROVEL.WF501.Protocols
 
                 }
 
-                int len = 26;
+                int index = 26;
 
-                tmp.CommandMode = data[len];
+                tmp.CommandMode = data[index];
 
                 // Two big-endian bytes read as decimal and padded to three digits, so 0x0007
                 // becomes "007".
-                tmp.CommandID = Convert.ToInt32(BitConverter.ToString(data, len + 1, 2).Replace("-", ""), 16).ToString().PadLeft(3, '0');
+                tmp.CommandID = Convert.ToInt32(BitConverter.ToString(data, index + 1, 2).Replace("-", ""), 16).ToString().PadLeft(3, '0');
 
-                tmp.CommandResponseStatus = BitConverter.ToString(data, len + 3, 1).Replace("-", "") == "00" ? true : false;
+                tmp.CommandResponseStatus = BitConverter.ToString(data, index + 3, 1).Replace("-", "") == "00";
 
                 // The response data sits between byte 30 and the last six bytes; a frame of
                 // exactly 36 bytes has none and leaves the data null.
-                int datalen = data.Length - (len + 4) - 6;
+                int datalen = data.Length - (index + 4) - 6;
 
                 if (datalen > 0)
                 {
-                    tmp.CommandResponseData = BitConverter.ToString(data, len + 4, datalen).Replace("-", "");
+                    tmp.CommandResponseData = BitConverter.ToString(data, index + 4, datalen).Replace("-", "");
                 }
 
                 // Big-endian 16-bit sequence number read from the first two of the final six

@@ -218,33 +218,27 @@ namespace BELROVEL.WF501.Protocols
 
                 }
 
-                int len = 26;
+                int index = 26;
 
                 // Bytes 26..27 form a big-endian length; when it is zero the status block is
                 // skipped and only Serial is filled, leaving the constructor defaults.
-                if (data[len] * 256 + data[len + 1] > 0)
+                if (data[index] * 256 + data[index + 1] > 0)
                 {
-                    tmp.Alram = BitConverter.ToString(data, len + 2, 1).Replace("-", "");
-
-                    byte[] terminalInfoBytes = new byte[1];
+                    tmp.Alram = BitConverter.ToString(data, index + 2, 1).Replace("-", "");
 
                     //8bit  TerminalInfo  0 
-                    Array.Copy(data, len + 3, terminalInfoBytes, 0, 1);
-
                     // Stored as an eight-character bit string with the most significant bit first,
                     // so bit 0 of the summary is the last character.
-                    string st = Convert.ToString(terminalInfoBytes[0], 2).PadLeft(8, '0');
-
-                    tmp.TerminalInfo = st;
+                    tmp.TerminalInfo = Convert.ToString(data[index + 3], 2).PadLeft(8, '0');
 
                     //8bit  RSSI  1
-                    tmp.RSSI = data[len + 4];
+                    tmp.RSSI = data[index + 4];
 
                     //8bit  WiFiStatus 2
-                    tmp.WiFiStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, len + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                    tmp.WiFiStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 
                     //8bit  BatteryStatus  3
-                    tmp.VBV = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, len + 6, 2).Replace("-", ""), 16)) / 100;
+                    tmp.VBV = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 6, 2).Replace("-", ""), 16)) / 100;
 
                     //8 bit Temperature Sign Bit 1bit + integer 3bit) 4
                     tmp.Temperature = -1000;
@@ -254,15 +248,15 @@ namespace BELROVEL.WF501.Protocols
                     // gives -10.5.
                     try
                     {
-                        string string2Byte = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, len + 8, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
-                        if (Convert.ToInt32(string2Byte.Substring(0, 1)) == 0)
+                        string temperatureBits = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 8, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                        if (Convert.ToInt32(temperatureBits.Substring(0, 1)) == 0)
                         {
-                            int sign = Convert.ToInt32(string2Byte.Substring(1, 1));
+                            int sign = Convert.ToInt32(temperatureBits.Substring(1, 1));
 
                             // Clearing the two flag bits leaves the high part of the value, which
                             // is converted to hex and joined with the next byte's hex digits.
-                            string2Byte = "00" + string2Byte.Substring(2);
-                            tmp.Temperature = Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(string2Byte, 2), 16) + BitConverter.ToString(data, len + 9, 1), 16)) / 10;
+                            temperatureBits = "00" + temperatureBits.Substring(2);
+                            tmp.Temperature = Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temperatureBits, 2), 16) + BitConverter.ToString(data, index + 9, 1), 16)) / 10;
                             if (sign == 1)
                             {
                                 tmp.Temperature = tmp.Temperature * -1;
@@ -275,11 +269,11 @@ namespace BELROVEL.WF501.Protocols
                     }
                     tmp.Humidity = -1000;
                     // Top bit of byte 36 set means no humidity reading and keeps -1000.
-                    if (Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, len + 10, 1).Replace("-", ""), 16), 2).PadLeft(8, '0').Substring(0, 1) == "0")
+                    if (Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 10, 1).Replace("-", ""), 16), 2).PadLeft(8, '0').Substring(0, 1) == "0")
                     {
                         // The 16-bit big-endian value is divided by 1000 in total, e.g. 0x157C =
                         // 5500 gives 5.5.
-                        tmp.Humidity = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, len + 10, 2).Replace("-", ""), 16)) / 10 / 100;
+                        tmp.Humidity = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 10, 2).Replace("-", ""), 16)) / 10 / 100;
                     }
                 }
 
