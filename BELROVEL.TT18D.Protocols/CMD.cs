@@ -101,7 +101,7 @@ namespace BELROVEL.TT18D.Protocols
                 {
                     package.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -110,7 +110,7 @@ namespace BELROVEL.TT18D.Protocols
                 int commandIndex = 26;
                 package.CommandMode = data[commandIndex];
                 package.CommandID = Convert.ToInt32(BitConverter.ToString(data, commandIndex + 1, 2).Replace("-", ""), 16).ToString().PadLeft(3,'0');
-                package.CommandResponseStatus = BitConverter.ToString(data, commandIndex + 3, 1).Replace("-", "") == "00" ? true : false;
+                package.CommandResponseStatus = BitConverter.ToString(data, commandIndex + 3, 1).Replace("-", "") == "00";
 
 
                 //检查CONTENT是否大于0
@@ -131,7 +131,7 @@ namespace BELROVEL.TT18D.Protocols
                 return package;
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

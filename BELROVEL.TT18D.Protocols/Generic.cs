@@ -197,7 +197,7 @@ namespace BELROVEL.TT18D.Protocols
                 // decoder is dropped before this point.
                 return package;
             }
-            catch(Exception ex)
+            catch (Exception)
             {
 
             }
@@ -226,7 +226,7 @@ namespace BELROVEL.TT18D.Protocols
             {
                 package.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -252,7 +252,7 @@ namespace BELROVEL.TT18D.Protocols
                     string gps_second = Convert.ToInt32(BitConverter.ToString(rawMessage, index + 8, 1), 16).ToString("d2");
                     package.TrackerTime = DateTime.ParseExact("20" + gps_year + gps_month + gps_day + gps_hour + gps_minute + gps_second, "yyyyMMddHHmmss", null);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     package.TrackerTime = package.RTC;
                 }
@@ -345,7 +345,7 @@ namespace BELROVEL.TT18D.Protocols
                         // forward.
                         stationIndex += (stationitemLength + 1);
                     }
-                    catch(Exception ex)
+                    catch (Exception)
                     {
                         // After the loop the station-length field, not the entries walked, decides
                         // where the alarm section starts.
@@ -366,16 +366,13 @@ namespace BELROVEL.TT18D.Protocols
                 package.Alram = BitConverter.ToString(rawMessage, index + 2, 1).Replace("-", "");
 
                 //<Device State> uint8
-                byte[] temp_instruct = new byte[1];
                 // The byte is shown as an eight-character bit string with the most significant bit
                 // first.
-                Array.Copy(rawMessage, index + 3, temp_instruct, 0, 1);
                 // TerminalInfo keeps the bits as text, so position 0 is bit 7.
-                string DeviceState = Convert.ToString(temp_instruct[0], 2).PadLeft(8, '0');
-                package.TerminalInfo = DeviceState;
+                package.TerminalInfo = Convert.ToString(rawMessage[index + 3], 2).PadLeft(8, '0');
 
                 //<csq> uint8
-                package.GSMCSQ = Convert.ToInt32(rawMessage[index + 4]);
+                package.GSMCSQ = rawMessage[index + 4];
 
                 //<gsm><gsmacc><telecareversion><PMU sleep><PMU reason><bmm>
                 //<gsm> uint8
@@ -401,7 +398,7 @@ namespace BELROVEL.TT18D.Protocols
                     if (Convert.ToInt32(temperature.Substring(0, 1)) == 0)
                     {
                         //是否为负数
-                        int n = Convert.ToInt32(temperature.Substring(1, 1));
+                        int isNegative = Convert.ToInt32(temperature.Substring(1, 1));
                         //只取温度的值
                         temperature = "00" + temperature.Substring(2);
                         // The high six bits are joined in hex with the low byte, so high 0x41 and
@@ -410,11 +407,11 @@ namespace BELROVEL.TT18D.Protocols
                         package.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(temperature, 16)) / 10.0);
                         // The sign bit is applied only after scaling, so a reading of zero stays
                         // positive.
-                        if (n == 1)
+                        if (isNegative == 1)
                             package.Temperature = package.Temperature * -1;
                     } 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -436,7 +433,7 @@ namespace BELROVEL.TT18D.Protocols
                     package.Humidity = -1000;
                 }
 
-                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 0 : 1;
+                package.Light = rawMessage[index + 12] == 0 ? 0 : 1;
             }
 
          }
@@ -462,7 +459,7 @@ namespace BELROVEL.TT18D.Protocols
             {
                 package.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -488,7 +485,7 @@ namespace BELROVEL.TT18D.Protocols
                     string gps_second = Convert.ToInt32(BitConverter.ToString(rawMessage, index + 8, 1), 16).ToString("d2");
                     package.TrackerTime = DateTime.ParseExact("20" + gps_year + gps_month + gps_day + gps_hour + gps_minute + gps_second, "yyyyMMddHHmmss", null);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     package.TrackerTime = package.RTC;
                 }
@@ -578,7 +575,7 @@ namespace BELROVEL.TT18D.Protocols
                         // byte.
                         stationIndex += (stationitemLength + 1);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // The station-length field decides where the alarm section starts.
                         break;
@@ -597,15 +594,12 @@ namespace BELROVEL.TT18D.Protocols
                 package.Alram = BitConverter.ToString(rawMessage, index + 2, 1).Replace("-", "");
 
                 //<Device State> uint8
-                byte[] temp_instruct = new byte[1];
                 // The byte is shown as an eight-character bit string with the most significant bit
                 // first.
-                Array.Copy(rawMessage, index + 3, temp_instruct, 0, 1);
-                string DeviceState = Convert.ToString(temp_instruct[0], 2).PadLeft(8, '0');
-                package.TerminalInfo = DeviceState;
+                package.TerminalInfo = Convert.ToString(rawMessage[index + 3], 2).PadLeft(8, '0');
 
                 //<csq> uint8
-                package.GSMCSQ = Convert.ToInt32(rawMessage[index + 4]);
+                package.GSMCSQ = rawMessage[index + 4];
 
                 //<gsm><gsmacc><telecareversion><PMU sleep><PMU reason><bmm>
                 //<gsm> uint8
@@ -631,7 +625,7 @@ namespace BELROVEL.TT18D.Protocols
                     if (Convert.ToInt32(temperature.Substring(0, 1)) == 0)
                     {
                         //是否为负数
-                        int n = Convert.ToInt32(temperature.Substring(1, 1));
+                        int isNegative = Convert.ToInt32(temperature.Substring(1, 1));
                         //只取温度的值
                         temperature = "00" + temperature.Substring(2);
                         // High bits and the low byte are joined in hex, so 0x01 and 0x05 give 261,
@@ -639,11 +633,11 @@ namespace BELROVEL.TT18D.Protocols
                         temperature = Convert.ToString(Convert.ToInt32(temperature, 2), 16) + BitConverter.ToString(rawMessage, index + 9, 1);
                         package.Temperature = Convert.ToDecimal(Convert.ToDouble(Convert.ToInt32(temperature, 16)) / 10.0);
                         // The sign bit is applied after scaling.
-                        if (n == 1)
+                        if (isNegative == 1)
                             package.Temperature = package.Temperature * -1;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -664,7 +658,7 @@ namespace BELROVEL.TT18D.Protocols
                     //无效的数据
                     package.Humidity = -1000;
                 }
-                package.Light = Convert.ToDecimal(Convert.ToInt32(rawMessage[index + 12])) == 0 ? 0 : 1;
+                package.Light = rawMessage[index + 12] == 0 ? 0 : 1;
             }
 
         }
