@@ -33,7 +33,7 @@ namespace WpfApplication1
 
         private void btnListener_Click(object sender, RoutedEventArgs e)
         {
-            if (this._IsRun == true) { return; }
+            if (this._IsRun) { return; }
 
             // A port that isn't a number, is out of range or is in use is told in the log, and the
             // listener stays stopped with _IsRun false.
@@ -81,22 +81,21 @@ namespace WpfApplication1
                         
                         // The device gets the current UTC time as "@UTC,yyyy-MM-dd HH:mm:ss#" as
                         // soon as it connects, before any packet is read.
-                        byte[] strResponse = Encoding.Default.GetBytes(string.Format("@UTC,{0}#", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss")));
-                        _NetStream.Write(strResponse, 0, strResponse.Length);
+                        byte[] response = Encoding.Default.GetBytes(string.Format("@UTC,{0}#", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss")));
+                        _NetStream.Write(response, 0, response.Length);
                     }
 
                     #endregion
 
-                    #region [ TCP Data Revice ]
+                    #region [ TCP Data Receive ]
 
                     // Checked on every loop pass with no wait between passes, so the loop keeps
                     // polling while no data is buffered.
                     if (_TcpClient.Connected && _NetStream.DataAvailable)
                     {
-                        byte[] data = null;
                         // Available reports only the bytes already buffered, so a read may hold part
                         // of a report or more than one: they are gathered in _Received.
-                        data = new byte[_TcpClient.Available];
+                        byte[] data = new byte[_TcpClient.Available];
                         _Received.AddRange(data.Take(_NetStream.Read(data, 0, data.Length)));
                     }
 
@@ -116,8 +115,8 @@ namespace WpfApplication1
                         int intResult = Analysis(data);
                         if (intResult!=-1)
                         {
-                            byte[] strResponse = Encoding.Default.GetBytes(string.Format("@ACK,{0}#", intResult));
-                            _NetStream.Write(strResponse, 0, strResponse.Length);
+                            byte[] response = Encoding.Default.GetBytes(string.Format("@ACK,{0}#", intResult));
+                            _NetStream.Write(response, 0, response.Length);
                         }
                     }
 
@@ -151,7 +150,7 @@ namespace WpfApplication1
         private int ReportLength(List<byte> received)
         {
             if (received.Count < 6) { return 0; }
-            if (received[4] != (byte)'$' || received[5] != (byte)'$') { return received.Count; }
+            if (received[4] != '$' || received[5] != '$') { return received.Count; }
 
             int length = 26;
             for (int block = 0; block < 3; block++)
