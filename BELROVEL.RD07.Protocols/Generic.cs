@@ -413,17 +413,17 @@ namespace BELROVEL.RD07.Protocols
                         //rtc时间
                         if (temp.Length >= 34)
                         {
-                            string rtcOne = Convert.ToInt32(temp.Substring(22, 2), 16).ToString("d2");
-                            string rtcTwo = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
-                            string rtcThree = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
-                            string rtcFour = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
-                            string rtcFive = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
-                            string rtcSix = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
+                            string year = Convert.ToInt32(temp.Substring(22, 2), 16).ToString("d2");
+                            string month = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
+                            string day = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
+                            string hour = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
+                            string minute = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
+                            string second = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
                             try
                             {
                                 // An invalid tag date is ignored and RTC keeps the cloned default
                                 // instead of failing the record.
-                                model.RTC = DateTime.ParseExact("20" + rtcOne + rtcTwo + rtcThree + rtcFour + rtcFive + rtcSix, "yyyyMMddHHmmss", null);
+                                model.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                             }
                             catch (Exception)
                             {
@@ -461,15 +461,15 @@ namespace BELROVEL.RD07.Protocols
                         //rtc时间
                         if (temp.Length >= 36)
                         {
-                            string rtcOne = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
-                            string rtcTwo = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
-                            string rtcThree = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
-                            string rtcFour = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
-                            string rtcFive = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
-                            string rtcSix = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
+                            string year = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
+                            string month = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
+                            string day = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
+                            string hour = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
+                            string minute = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
+                            string second = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
                             try
                             {
-                                model.RTC = DateTime.ParseExact("20" + rtcOne + rtcTwo + rtcThree + rtcFour + rtcFive + rtcSix, "yyyyMMddHHmmss", null);
+                                model.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                             }
                             catch (Exception)
                             {
@@ -532,15 +532,15 @@ namespace BELROVEL.RD07.Protocols
                         }
 
                         model.RSSI = Convert.ToInt32(temp.Substring(22, 2), 16) * -1;
-                        string rtcOne = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
-                        string rtcTwo = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
-                        string rtcThree = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
-                        string rtcFour = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
-                        string rtcFive = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
-                        string rtcSix = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
+                        string year = Convert.ToInt32(temp.Substring(24, 2), 16).ToString("d2");
+                        string month = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
+                        string day = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
+                        string hour = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
+                        string minute = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
+                        string second = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
                         try
                         {
-                            model.RTC = DateTime.ParseExact("20" + rtcOne + rtcTwo + rtcThree + rtcFour + rtcFive + rtcSix, "yyyyMMddHHmmss", null);
+                            model.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                         }
                         catch (Exception)
                         {
@@ -600,15 +600,15 @@ namespace BELROVEL.RD07.Protocols
                         model.Switch = Convert.ToInt32(temp.Substring(22, 2), 16) == 0 ? 1 : 0;
 
                         model.RSSI = Convert.ToInt32(temp.Substring(24, 2), 16) * -1;
-                        string rtcOne = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
-                        string rtcTwo = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
-                        string rtcThree = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
-                        string rtcFour = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
-                        string rtcFive = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
-                        string rtcSix = Convert.ToInt32(temp.Substring(36, 2), 16).ToString("d2");
+                        string year = Convert.ToInt32(temp.Substring(26, 2), 16).ToString("d2");
+                        string month = Convert.ToInt32(temp.Substring(28, 2), 16).ToString("d2");
+                        string day = Convert.ToInt32(temp.Substring(30, 2), 16).ToString("d2");
+                        string hour = Convert.ToInt32(temp.Substring(32, 2), 16).ToString("d2");
+                        string minute = Convert.ToInt32(temp.Substring(34, 2), 16).ToString("d2");
+                        string second = Convert.ToInt32(temp.Substring(36, 2), 16).ToString("d2");
                         try
                         {
-                            model.RTC = DateTime.ParseExact("20" + rtcOne + rtcTwo + rtcThree + rtcFour + rtcFive + rtcSix, "yyyyMMddHHmmss", null);
+                            model.RTC = DateTime.ParseExact("20" + year + month + day + hour + minute + second, "yyyyMMddHHmmss", null);
                         }
                         catch (Exception)
                         {
