@@ -95,19 +95,19 @@ namespace BELROVEL.WF501.Protocols
         {
             try
             {
-                CMD tmp = new CMD();
+                CMD result = new CMD();
 
-                tmp.ServerTime = System.DateTime.UtcNow;
+                result.ServerTime = System.DateTime.UtcNow;
 
-                tmp.Message = BitConverter.ToString(data, 0, data.Length).Replace("-", "");
+                result.Message = BitConverter.ToString(data, 0, data.Length).Replace("-", "");
 
                 // Eight bytes give 16 hex digits; dropping the first leaves 15, e.g. 0358...
                 // becomes 358....
-                tmp.IMEI = BitConverter.ToString(data, 12, 8).Replace("-", "").Substring(1);
+                result.IMEI = BitConverter.ToString(data, 12, 8).Replace("-", "").Substring(1);
 
-                tmp.HardwareType = BitConverter.ToString(data, 6, 2).Replace("-", "");
+                result.HardwareType = BitConverter.ToString(data, 6, 2).Replace("-", "");
 
-                tmp.FirmwareVersion = Convert.ToInt32(BitConverter.ToString(data, 8, 1), 16).ToString("d2") + "." +
+                result.FirmwareVersion = Convert.ToInt32(BitConverter.ToString(data, 8, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 9, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 10, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 11, 1), 16).ToString("d2");
@@ -130,7 +130,7 @@ namespace BELROVEL.WF501.Protocols
                 // failing the whole message.
                 try
                 {
-                    tmp.RTC = DateTime.ParseExact("20" + yearStr + monthStr + dayStr + hourStr + minStr + secStr, "yyyyMMddHHmmss", null);
+                    result.RTC = DateTime.ParseExact("20" + yearStr + monthStr + dayStr + hourStr + minStr + secStr, "yyyyMMddHHmmss", null);
                 }
                 catch (System.Exception)
                 {
@@ -139,13 +139,13 @@ namespace BELROVEL.WF501.Protocols
 
                 int index = 26;
 
-                tmp.CommandMode = data[index];
+                result.CommandMode = data[index];
 
                 // Two big-endian bytes read as decimal and padded to three digits, so 0x0007
                 // becomes "007".
-                tmp.CommandID = Convert.ToInt32(BitConverter.ToString(data, index + 1, 2).Replace("-", ""), 16).ToString().PadLeft(3, '0');
+                result.CommandID = Convert.ToInt32(BitConverter.ToString(data, index + 1, 2).Replace("-", ""), 16).ToString().PadLeft(3, '0');
 
-                tmp.CommandResponseStatus = BitConverter.ToString(data, index + 3, 1).Replace("-", "") == "00";
+                result.CommandResponseStatus = BitConverter.ToString(data, index + 3, 1).Replace("-", "") == "00";
 
                 // The response data sits between byte 30 and the last six bytes; a frame of
                 // exactly 36 bytes has none and leaves the data null.
@@ -153,14 +153,14 @@ namespace BELROVEL.WF501.Protocols
 
                 if (datalen > 0)
                 {
-                    tmp.CommandResponseData = BitConverter.ToString(data, index + 4, datalen).Replace("-", "");
+                    result.CommandResponseData = BitConverter.ToString(data, index + 4, datalen).Replace("-", "");
                 }
 
                 // Big-endian 16-bit sequence number read from the first two of the final six
                 // bytes.
-                tmp.Serial = Convert.ToInt32(BitConverter.ToString(data, data.Length - 6, 2).Replace("-", ""), 16).ToString();
+                result.Serial = Convert.ToInt32(BitConverter.ToString(data, data.Length - 6, 2).Replace("-", ""), 16).ToString();
 
-                return tmp;
+                return result;
 
             }
             catch (System.Exception)

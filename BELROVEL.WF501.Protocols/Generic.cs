@@ -179,18 +179,18 @@ namespace BELROVEL.WF501.Protocols
         {
             try
             {
-                Generic tmp = new Generic();
+                Generic result = new Generic();
 
-                tmp.ServerTime = System.DateTime.UtcNow;
+                result.ServerTime = System.DateTime.UtcNow;
 
-                tmp.Message = BitConverter.ToString(data, 0, data.Length).Replace("-", "");
+                result.Message = BitConverter.ToString(data, 0, data.Length).Replace("-", "");
 
                 // Eight bytes give 16 hex digits and the first is dropped, leaving 15.
-                tmp.IMEI = BitConverter.ToString(data, 12, 8).Replace("-", "").Substring(1);
+                result.IMEI = BitConverter.ToString(data, 12, 8).Replace("-", "").Substring(1);
 
-                tmp.HardwareType = BitConverter.ToString(data, 6, 2).Replace("-", "");
+                result.HardwareType = BitConverter.ToString(data, 6, 2).Replace("-", "");
 
-                tmp.FirmwareVersion = Convert.ToInt32(BitConverter.ToString(data, 8, 1), 16).ToString("d2") + "." +
+                result.FirmwareVersion = Convert.ToInt32(BitConverter.ToString(data, 8, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 9, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 10, 1), 16).ToString("d2") + "." +
                                        Convert.ToInt32(BitConverter.ToString(data, 11, 1), 16).ToString("d2");
@@ -211,7 +211,7 @@ namespace BELROVEL.WF501.Protocols
 
                 try
                 {
-                    tmp.RTC = DateTime.ParseExact("20" + yearStr + monthStr + dayStr + hourStr + minStr + secStr, "yyyyMMddHHmmss", null);
+                    result.RTC = DateTime.ParseExact("20" + yearStr + monthStr + dayStr + hourStr + minStr + secStr, "yyyyMMddHHmmss", null);
                 }
                 catch (System.Exception)
                 {
@@ -224,24 +224,24 @@ namespace BELROVEL.WF501.Protocols
                 // skipped and only Serial is filled, leaving the constructor defaults.
                 if (data[index] * 256 + data[index + 1] > 0)
                 {
-                    tmp.Alram = BitConverter.ToString(data, index + 2, 1).Replace("-", "");
+                    result.Alram = BitConverter.ToString(data, index + 2, 1).Replace("-", "");
 
                     //8bit  TerminalInfo  0 
                     // Stored as an eight-character bit string with the most significant bit first,
                     // so bit 0 of the summary is the last character.
-                    tmp.TerminalInfo = Convert.ToString(data[index + 3], 2).PadLeft(8, '0');
+                    result.TerminalInfo = Convert.ToString(data[index + 3], 2).PadLeft(8, '0');
 
                     //8bit  RSSI  1
-                    tmp.RSSI = data[index + 4];
+                    result.RSSI = data[index + 4];
 
                     //8bit  WiFiStatus 2
-                    tmp.WiFiStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
+                    result.WiFiStatus = Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 5, 1).Replace("-", ""), 16), 2).PadLeft(8, '0');
 
                     //8bit  BatteryStatus  3
-                    tmp.VBV = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 6, 2).Replace("-", ""), 16)) / 100;
+                    result.VBV = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 6, 2).Replace("-", ""), 16)) / 100;
 
                     //8 bit Temperature Sign Bit 1bit + integer 3bit) 4
-                    tmp.Temperature = -1000;
+                    result.Temperature = -1000;
                     
                     // Top bit 1 means no reading and leaves -1000; bit 6 is the sign; the
                     // remaining six bits plus byte 35 form tenths of a degree, e.g. 0x40 0x69
@@ -256,10 +256,10 @@ namespace BELROVEL.WF501.Protocols
                             // Clearing the two flag bits leaves the high part of the value, which
                             // is converted to hex and joined with the next byte's hex digits.
                             temperatureBits = "00" + temperatureBits.Substring(2);
-                            tmp.Temperature = Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temperatureBits, 2), 16) + BitConverter.ToString(data, index + 9, 1), 16)) / 10;
+                            result.Temperature = Convert.ToDouble(Convert.ToInt32(Convert.ToString(Convert.ToInt32(temperatureBits, 2), 16) + BitConverter.ToString(data, index + 9, 1), 16)) / 10;
                             if (sign == 1)
                             {
-                                tmp.Temperature = tmp.Temperature * -1;
+                                result.Temperature = result.Temperature * -1;
                             }
                         }
                     }
@@ -267,21 +267,21 @@ namespace BELROVEL.WF501.Protocols
                     {
 
                     }
-                    tmp.Humidity = -1000;
+                    result.Humidity = -1000;
                     // Top bit of byte 36 set means no humidity reading and keeps -1000.
                     if (Convert.ToString(Convert.ToInt32(BitConverter.ToString(data, index + 10, 1).Replace("-", ""), 16), 2).PadLeft(8, '0').Substring(0, 1) == "0")
                     {
                         // The 16-bit big-endian value is divided by 1000 in total, e.g. 0x157C =
                         // 5500 gives 5.5.
-                        tmp.Humidity = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 10, 2).Replace("-", ""), 16)) / 10 / 100;
+                        result.Humidity = Convert.ToDouble(Convert.ToInt32(BitConverter.ToString(data, index + 10, 2).Replace("-", ""), 16)) / 10 / 100;
                     }
                 }
 
                 // Big-endian 16-bit sequence number taken six bytes from the end of the frame,
                 // whatever the status block length.
-                tmp.Serial = Convert.ToInt32(BitConverter.ToString(data, data.Length - 6, 2).Replace("-", ""), 16).ToString();
+                result.Serial = Convert.ToInt32(BitConverter.ToString(data, data.Length - 6, 2).Replace("-", ""), 16).ToString();
 
-                return tmp;
+                return result;
 
             }
             catch (System.Exception)
