@@ -73,28 +73,28 @@ namespace BELROVEL.AVL19.Protocols
             if (!string.IsNullOrEmpty(tagIDList))
             {
                 var tagArr = tagIDList.Split(',');
-                List<TAG> tl = new List<TAG>();
+                List<TAG> tags = new List<TAG>();
                 TAG t;
                 for (var i = 0; i < tagArr.Length; i++)
                 {
-                    var t06 = tagArr[i];
+                    var record = tagArr[i];
                     // Each record needs 20 hex characters, 8 for the serial and 12 for the fields.
                     // Shorter records are skipped and throw nothing, but a record with non-hex
                     // characters makes Convert throw.
-                    if (t06.Length >= 20)
+                    if (record.Length >= 20)
                     {
                         // Cloning this instance keeps its current values as defaults for each new
                         // tag.
                         t = this.Clone();
-                        t.SN = t06.Substring(0, 8);
-                        t.IsLowVoltage = t06.Substring(8, 2) == "80"; //低電壓
+                        t.SN = record.Substring(0, 8);
+                        t.IsLowVoltage = record.Substring(8, 2) == "80"; //低電壓
 
                         // Characters 10-13 are millivolts in hex, e.g. "0C80" gives 3200 / 1000 =
                         // 3.2 volts.
-                        t.VBV = Convert.ToDecimal(Convert.ToInt32(t06.Substring(10, 4), 16)) / 1000;
+                        t.VBV = Convert.ToDecimal(Convert.ToInt32(record.Substring(10, 4), 16)) / 1000;
 
                         t.Temperature = -1000;
-                        string temperatureBits = Convert.ToString(Convert.ToInt32(t06.Substring(14, 4), 16), 2).PadLeft(16, '0');
+                        string temperatureBits = Convert.ToString(Convert.ToInt32(record.Substring(14, 4), 16), 2).PadLeft(16, '0');
 
                         if (temperatureBits.Substring(0, 1) == "0")
                         {
@@ -106,20 +106,20 @@ namespace BELROVEL.AVL19.Protocols
                         }
 
                         // One hex byte divided by 100, e.g. "32" gives 0.5.
-                        t.Humidity = Convert.ToDecimal(Convert.ToInt32(t06.Substring(18, 2), 16)) / 100;
+                        t.Humidity = Convert.ToDecimal(Convert.ToInt32(record.Substring(18, 2), 16)) / 100;
 
                         t.RSSI = -1000;
                         // The two-character signal byte is read only when the record is exactly 22
                         // long; it is stored negated, e.g. "50" gives -80. Longer records keep
                         // -1000.
-                        if (t06.Length == 22)
+                        if (record.Length == 22)
                         {
-                            t.RSSI = Convert.ToInt32(t06.Substring(20, 2), 16) * -1;
+                            t.RSSI = Convert.ToInt32(record.Substring(20, 2), 16) * -1;
                         }
-                        tl.Add(t);
+                        tags.Add(t);
                     }
                 }
-                return tl;
+                return tags;
             }
             // Null input and empty input both return null, not an empty list.
             return null;
